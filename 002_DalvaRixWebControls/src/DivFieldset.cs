@@ -190,7 +190,7 @@ namespace DalvaRix.Web.Controls
             {
                 if (this.Controls.Count > 0)
                 {
-                    foreach (Control ctrs in this.Controls)
+                    foreach (Control ctrs in new System.Collections.ArrayList(this.Controls))
                     {
                         panel.Controls.Add(ctrs);
                     }

@@ -250,7 +250,7 @@ namespace DalvaRix.Caching
                 }
             }
 
-            var cacheSize = this.GetCacheSize(this.cacheDicionary);
+            var cacheSize = this.cacheDicionary.Sum(t => this.GetCacheSize(t.Value.Value));
             var needRemoveSize = cacheSize - maxSize;
 
             if (needRemoveSize > 0)

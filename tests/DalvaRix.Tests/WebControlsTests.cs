@@ -1,0 +1,118 @@
+using System;
+using System.Collections.Specialized;
+using System.Data;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Web.UI;
+using System.Web.UI.HtmlControls;
+using System.Web.UI.WebControls;
+using DalvaRix.Web.Controls;
+using Xunit;
+
+namespace DalvaRix.Tests
+{
+    public class WebControlsTests
+    {
+        /// <summary>Puts the control in a page's form, as the page parser does.</summary>
+        private static T InForm<T>(T control) where T : Control
+        {
+            var page = new Page { EnableEventValidation = false };
+            var form = new HtmlForm { ID = "form1" };
+            page.Controls.Add(form);
+            form.Controls.Add(control);
+            return control;
+        }
+
+        /// <summary>Makes the children of the control and of theirs, as the page's PreRender does.</summary>
+        private static void EnsureChildren(Control control)
+        {
+            foreach (Control child in control.Controls)
+            {
+                EnsureChildren(child);
+            }
+        }
+
+        /// <summary>Renders the control as the page does after PreRender.</summary>
+        private static string Render(Control control)
+        {
+            EnsureChildren(control);
+            var text = new StringWriter();
+            control.RenderControl(new HtmlTextWriter(text));
+            return text.ToString();
+        }
+
+        /// <summary>Hands the post to the control as the page does, and tells whether it raised its change event.</summary>
+        private static bool Post(Control control, NameValueCollection post)
+        {
+            var handler = (IPostBackDataHandler)control;
+            if (handler.LoadPostData(control.UniqueID, post))
+            {
+                handler.RaisePostDataChangedEvent();
+                return true;
+            }
+            return false;
+        }
+
+        private static CascadeDropList Kinds(string text)
+        {
+            var table = new DataTable();
+            table.Columns.Add("Id");
+            table.Columns.Add("Name");
+            table.Columns.Add("Parent");
+            table.Rows.Add("1", "Fruit", "0");
+            table.Rows.Add("11", "Apple", "1");
+            table.Rows.Add("12", "Pear", "1");
+            table.Rows.Add("2", "Vegetable", "0");
+            return InForm(new CascadeDropList
+            {
+                ID = "Drop", SelectItems = "kind,item", TextField = "Name", ValueField = "Id", ParentField = "Parent",
+                PKField = "Id", TopParentValue = "0", PleaseSelect = "- choose -", BindButtonsID = "Go", ListDataTable = table, Text = text,
+            });
+        }
+
+        [Fact]
+        public void DivFieldset_BoxesItsContentOrItsChildren()
+        {
+            var box = InForm(new DivFieldset { ID = "Box", FieldsetTitle = "标题", FieldsetContent = "内容", FieldsetBorderColor = System.Drawing.Color.Red, FieldsetWidth = Unit.Pixel(200) });
+            string html = Render(box);
+            Assert.Contains(">标题</div>", html);
+            Assert.Contains("<div id=\"Box_content\" style=\"width:200px;border:#FF0000 1px solid;\">", html);
+            Assert.Contains("overflow:auto\">内容</div></div>", html);
+
+            var parent = InForm(new DivFieldset { ID = "Parent", FieldsetTitle = "Children" });
+            parent.Controls.Add(new LiteralControl("<b>one</b>"));
+            parent.Controls.Add(new Label { Text = "two" });
+            html = Render(parent);
+            Assert.Contains("<div id=\"Parent_content\" style=\"border:#000000 1px solid;\">", html);
+            Assert.Contains("overflow:auto\"><b>one</b><span>two</span></div></div>", html);
+        }
+
+        [Fact]
+        public void MultiCheckBoxList_SelectedValuesTextsAndItems()
+        {
+            var list = new MultiCheckBoxList();
+            list.Items.Add(new ListItem("Red", "r"));
+            list.Items.Add(new ListItem("Green", "g"));
+            list.Items.Add(new ListItem("Blue", "b"));
+            Assert.Equal(string.Empty, list.SelectedValues);
+
+            list.SelectedValues = "r,b";
+            Assert.Equal("r,b", list.SelectedValues);
+            Assert.Equal("Red,Blue", list.SelectedTexts);
+            list.SelectedTexts = "Green";
+            Assert.Equal(new[] { "r", "g", "b" }, list.SelectedItems.Cast<ListItem>().Select(i => i.Value));
+
+            list.ClearSelection();
+            list.SelectedItems = new ListItemCollection { new ListItem("Green", "g") };
+            Assert.Equal("g", list.SelectedValues);
+        }
+
+        [Fact]
+        public void ServerControl1_WritesTextInABorderedDiv()
+        {
+            Assert.Contains("<div style=\"border:black 1px solid;\">Hi</div>", Render(InForm(new ServerControl1 { ID = "One", Text = "Hi" })));
+            Assert.Contains("<div style=\"border:black 1px solid;\">[Two]</div>", Render(InForm(new ServerControl1 { ID = "Two" })));
+        }
+    }
+}
