@@ -41,10 +41,11 @@ namespace DalvaRix.IO
                 ZipFile = File.Create(zipFilePath);
                 using (ZipOutputStream ZipStream = new ZipOutputStream(ZipFile))
                 {
-                    // Only the part after the last backslash becomes the entry name, so the entry
-                    // has no folder part: "C:\\data\\a.txt" gives "a.txt". With no backslash,
-                    // LastIndexOf gives -1, the start index is 0 and the whole path is used.
-                    string fileName = sourceFilePath.Substring(sourceFilePath.LastIndexOf("\\") + 1);
+                    // Only the part after the last directory separator becomes the entry name, so
+                    // the entry has no folder part: "C:\\data\\a.txt" (or "/data/a.txt") gives
+                    // "a.txt". With no separator, LastIndexOf gives -1, the start index is 0 and the
+                    // whole path is used.
+                    string fileName = sourceFilePath.Substring(sourceFilePath.LastIndexOf(Path.DirectorySeparatorChar) + 1);
                     ZipEntry ZipEntry = new ZipEntry(fileName);
                     ZipStream.PutNextEntry(ZipEntry);
                     // zipLevel runs from 0 (no compression) to 9 (highest), as the parameter
@@ -154,12 +155,12 @@ namespace DalvaRix.IO
                 // An empty target extracts into the process's current working directory.
                 toFolderPath = Directory.GetCurrentDirectory(); //方法用于获取和设置当前工作目录（该目录是进程从中启动的目录，除非它被显式更改）
             }
-            // The trailing backslash is needed because entry paths are built by plain
+            // The trailing directory separator is needed because entry paths are built by plain
             // concatenation, and because baseFolder must end in a separator for the prefix test:
             // "C:\\out2\\x" then does not start with "C:\\out\\".
-            if (!toFolderPath.EndsWith("\\"))
+            if (!toFolderPath.EndsWith(Path.DirectorySeparatorChar.ToString()))
             {
-                toFolderPath += "\\";
+                toFolderPath += Path.DirectorySeparatorChar;
             }
             string baseFolder = Path.GetFullPath(toFolderPath);
             FileStream ZipFile = null;
@@ -178,10 +179,10 @@ namespace DalvaRix.IO
                         fullFileName = _entry.Name;
                         if (!string.IsNullOrEmpty(fullFileName))
                         {
-                            // For entry "docs/a.txt", rootDir becomes "docs\\". For a top-level
-                            // "a.txt", GetDirectoryName gives an empty string, so rootDir is just
-                            // a backslash.
-                            rootDir = Path.GetDirectoryName(fullFileName) + "\\"; //获取父级目录名
+                            // For entry "docs/a.txt", rootDir becomes "docs" and a directory
+                            // separator. For a top-level "a.txt", GetDirectoryName gives an empty
+                            // string, so rootDir is just the separator.
+                            rootDir = Path.GetDirectoryName(fullFileName) + Path.DirectorySeparatorChar; //获取父级目录名
                         }
                         // A directory entry such as "docs/" has an empty file name, so only its
                         // folder is created.
@@ -254,11 +255,11 @@ namespace DalvaRix.IO
         /// </summary>
         private static void ZipSetp(string folderFullPath, ZipOutputStream zipStream, string parentFolderName)
         {
-            // The folder name is the text after the last backslash, so folderFullPath must not end
-            // in a backslash, or the name would be empty.
-            string folderName = folderFullPath.Substring(folderFullPath.LastIndexOf("\\") + 1);
-            // The trailing "/" makes this a directory entry. Path.Combine joins with a backslash,
-            // so a nested folder gets a name such as "docs\\sub/".
+            // The folder name is the text after the last directory separator, so folderFullPath
+            // must not end in a separator, or the name would be empty.
+            string folderName = folderFullPath.Substring(folderFullPath.LastIndexOf(Path.DirectorySeparatorChar) + 1);
+            // The trailing "/" makes this a directory entry. Path.Combine joins with the directory
+            // separator, so on Windows a nested folder gets a name such as "docs\\sub/".
             ZipEntry ZipEntry = new ZipEntry(Path.Combine(parentFolderName, folderName + "/"));
             zipStream.PutNextEntry(ZipEntry);
             zipStream.Flush();
