@@ -44,7 +44,7 @@ namespace DalvaRix.Drawing
                 //文字颜色
                 brush = new SolidBrush(color);
 
-                g.DrawString(words, font, brush, top, left);
+                g.DrawString(words, font, brush, left, top);
 
                 ImageFormat imgformat = ImageFormatUtility.GetImageFormat(fileextname);
 
@@ -105,8 +105,8 @@ namespace DalvaRix.Drawing
                 watermark = Image.FromFile(watermarkPath);
 
                 //判断水印图片坐标       
-                int x = top;
-                int y = left;
+                int x = left;
+                int y = top;
                 CalculateCoord(image.Width, image.Height, watermark.Width, watermark.Height, position, ref x, ref y);
               
                 g.DrawImage(watermark, new Rectangle(x, y, watermark.Width, watermark.Height), 0, 0, watermark.Width, watermark.Height, GraphicsUnit.Pixel);
