@@ -72,6 +72,38 @@ namespace DalvaRix.Tests
         }
 
         [Fact]
+        public void AreaDropList_ShowLevel_ListsAreasUnderTheirParents()
+        {
+            string all = Render(InForm(new AreaDropList { ID = "AllLevels" }));
+            Assert.Contains("AddSelect(\"AllLevels_DP1_county\"", all);
+            Assert.Contains("AllLevels_DP1_dl.AddSelectItem('广东省','86','440000');", all);
+            Assert.Contains("AllLevels_DP1_dl.AddSelectItem('深圳市','440000','440300');", all);
+            Assert.Contains("AllLevels_DP1_dl.AddSelectItem('南山区','440300','440305');", all);
+            Assert.Contains("AllLevels_DP1_dl.AddSelectItem('东城区','110100','110101');", all);
+
+            string provinces = Render(InForm(new AreaDropList { ID = "Provinces", ShowLevel = 1 }));
+            Assert.Contains("AddSelect(\"Provinces_DP1_prov\"", provinces);
+            Assert.DoesNotContain("_DP1_city", provinces);
+            Assert.Contains("AddSelectItem('北京市','86','110000');", provinces);
+            Assert.DoesNotContain("市辖区", provinces);
+
+            string cities = Render(InForm(new AreaDropList { ID = "Cities", ShowLevel = 2 }));
+            Assert.Contains("AddSelect(\"Cities_DP1_city\"", cities);
+            Assert.DoesNotContain("_DP1_county", cities);
+            Assert.Contains("AddSelectItem('广州市','440000','440100');", cities);
+            Assert.DoesNotContain("天河区", cities);
+        }
+
+        [Fact]
+        public void AreaDropList_SelectedValues_SetAndReadBack()
+        {
+            var area = InForm(new AreaDropList { ID = "Chosen" });
+            area.SelectedValues = "440000,440100,440106";
+            Assert.Equal("440000,440100,440106", area.SelectedValues);
+            Assert.Contains("AddSelectItem('天河区','440100','440106','true');", Render(area));
+        }
+
+        [Fact]
         public void DivFieldset_BoxesItsContentOrItsChildren()
         {
             var box = InForm(new DivFieldset { ID = "Box", FieldsetTitle = "标题", FieldsetContent = "内容", FieldsetBorderColor = System.Drawing.Color.Red, FieldsetWidth = Unit.Pixel(200) });
