@@ -5,6 +5,8 @@ using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Data;
 
+[assembly: WebResource("DalvaRix.Web.Controls.DropList.CasecadeDropList.js", "text/javascript")]
+
 namespace DalvaRix.Web.Controls
 {
     [ToolboxData("<{0}:CascadeDropList runat=server></{0}:CascadeDropList>")]

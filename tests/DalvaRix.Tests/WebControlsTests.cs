@@ -72,6 +72,40 @@ namespace DalvaRix.Tests
         }
 
         [Fact]
+        public void CascadeDropList_ScriptResourceIsEmbedded()
+        {
+            Assembly assembly = typeof(CascadeDropList).Assembly;
+            var resource = assembly.GetCustomAttributes<WebResourceAttribute>().Single();
+            Assert.Equal("DalvaRix.Web.Controls.DropList.CasecadeDropList.js", resource.WebResource);
+            Assert.Equal("text/javascript", resource.ContentType);
+            using (var reader = new StreamReader(assembly.GetManifestResourceStream(resource.WebResource)))
+            {
+                string script = reader.ReadToEnd();
+                foreach (string name in new[] { "function DropList(", ".AddSelect =", ".AddSelectItem =", ".InitControl =", "function CasecadeDropList_AttachEvent(" })
+                {
+                    Assert.Contains(name, script);
+                }
+            }
+        }
+
+        [Fact]
+        public void CascadeDropList_RendersEachLevelAndItem_MarkingThoseOfText()
+        {
+            string html = Render(Kinds("1,11"));
+
+            Assert.Contains("var Drop_dl = new DropList('Drop_dl','0',true);", html);
+            Assert.Contains("Drop_dl.AddSelect(\"Drop_kind\",\"Drop_kind\",\"- choose -\");", html);
+            Assert.Contains("Drop_dl.AddSelect(\"Drop_item\",\"Drop_item\",\"- choose -\");", html);
+            Assert.Contains("Drop_dl.AddSelectItem('Fruit','0','1','true');", html);
+            Assert.Contains("Drop_dl.AddSelectItem('Apple','1','11','true');", html);
+            Assert.Contains("Drop_dl.AddSelectItem('Pear','1','12');", html);
+            Assert.Contains("Drop_dl.AddSelectItem('Vegetable','0','2');", html);
+            Assert.Contains("Drop_dl.InitControl();", html);
+            Assert.Contains("<input type='hidden' name='Drop'>", html);
+            Assert.Contains("CasecadeDropList_AttachEvent(document.getElementById(\"Go\"), \"click\", SetDropListText_Drop, null);", html);
+        }
+
+        [Fact]
         public void AreaDropList_ShowLevel_ListsAreasUnderTheirParents()
         {
             string all = Render(InForm(new AreaDropList { ID = "AllLevels" }));
