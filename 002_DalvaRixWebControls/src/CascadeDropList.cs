@@ -310,7 +310,8 @@ namespace DalvaRix.Web.Controls
             }
             newS = tt.ToString();
 
-            newT = postCollection[this.Parent.UniqueID + "$SText"];
+            EnsureChildControls();
+            newT = postCollection[_SText.UniqueID];
 
             if (newS != string.Empty)
             {

@@ -106,6 +106,24 @@ namespace DalvaRix.Tests
         }
 
         [Fact]
+        public void CascadeDropList_LoadPostData_JoinsValuesAndRaisesTextChangedOnChange()
+        {
+            CascadeDropList drop = Kinds("");
+            int changes = 0;
+            drop.TextChanged += (sender, e) => changes++;
+
+            var post = new NameValueCollection { { "Drop_kind", "1" }, { "Drop_item", "11" }, { "SText", "Fruit,Apple" } };
+            Assert.True(Post(drop, post));
+            Assert.Equal("1,11", drop.Text);
+            Assert.Equal("Fruit,Apple", drop.SText);
+            Assert.False(Post(drop, post));
+
+            Assert.True(Post(drop, new NameValueCollection { { "Drop_kind", "2" }, { "Drop_item", "" }, { "SText", "Vegetable,- choose -" } }));
+            Assert.Equal("2", drop.Text);
+            Assert.Equal(2, changes);
+        }
+
+        [Fact]
         public void AreaDropList_ShowLevel_ListsAreasUnderTheirParents()
         {
             string all = Render(InForm(new AreaDropList { ID = "AllLevels" }));
@@ -135,6 +153,22 @@ namespace DalvaRix.Tests
             area.SelectedValues = "440000,440100,440106";
             Assert.Equal("440000,440100,440106", area.SelectedValues);
             Assert.Contains("AddSelectItem('天河区','440100','440106','true');", Render(area));
+        }
+
+        [Fact]
+        public void CascadeDropList_GetsSTextBack_DirectlyInAFormAndInsideAreaDropList()
+        {
+            CascadeDropList drop = Kinds("");
+            Post(drop, new NameValueCollection { { "Drop_kind", "1" }, { "Drop_item", "12" }, { "SText", "Fruit,Pear" } });
+            Assert.Equal("Fruit,Pear", drop.SText);
+
+            var area = InForm(new AreaDropList { ID = "Area" });
+            Post(area.Controls[0], new NameValueCollection
+            {
+                { "Area_DP1_prov", "110000" }, { "Area_DP1_city", "110100" }, { "Area_DP1_county", "110102" }, { "Area$SText", "北京市,市辖区,西城区" },
+            });
+            Assert.Equal("110000,110100,110102", area.SelectedValues);
+            Assert.Equal("北京市,市辖区,西城区", area.SelectedTexts);
         }
 
         [Fact]
