@@ -8,6 +8,8 @@ using Xunit;
 
 namespace DalvaRix.Tests
 {
+    // Every cache reads the program's config file, which the AppConfiger tests rewrite.
+    [Collection("Program config file")]
     public class ObjectCacheTests
     {
         [Fact]
