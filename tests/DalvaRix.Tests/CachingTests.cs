@@ -8,8 +8,6 @@ using Xunit;
 
 namespace DalvaRix.Tests
 {
-    // Every cache reads the program's config file, which the AppConfiger tests rewrite.
-    [Collection("Program config file")]
     public class ObjectCacheTests
     {
         [Fact]
@@ -100,14 +98,20 @@ namespace DalvaRix.Tests
         }
     }
 
-    [Collection("Program config file")]
+    // Each recovery test runs in a domain of its own, with its own config file: once System.Web is in
+    // use, Mono reads appSettings from the web configuration instead of the program's config file.
     public class ObjectCacheRecoveryByCountTests
     {
         [Fact]
         public void Collect_RecoversLeastUsedItems_ByCount()
         {
-            // The test's App.config sets CacheMaxUnit "count" and CacheMaxSize 50.
-            Assert.Equal("0,1,2,3,4,5,6,7,8,9", ObjectCacheRecoveryByMemoryTests.FillWaitAndCollect(60, 10, i => "v" + i));
+            Assert.Equal("0,1,2,3,4,5,6,7,8,9", TestDomain.Run(ObjectCacheRecoveryByMemoryTests.Config("count", 50), CollectByCount));
+        }
+
+        private static void CollectByCount()
+        {
+            // Sixty items against the floor of 50: the ten least used go.
+            AppDomain.CurrentDomain.SetData("result", ObjectCacheRecoveryByMemoryTests.FillWaitAndCollect(60, 10, i => "v" + i));
         }
     }
 
@@ -116,26 +120,18 @@ namespace DalvaRix.Tests
         [Fact]
         public void Collect_RecoversLeastUsedItems_ByMemory()
         {
-            string config = Path.GetTempFileName();
-            File.WriteAllText(config, "<configuration><appSettings><add key=\"CacheMaxUnit\" value=\"Memory\" /><add key=\"CacheMaxSize\" value=\"4\" /></appSettings></configuration>");
-            var setup = new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = config };
-            AppDomain domain = AppDomain.CreateDomain("CacheMaxUnit memory", null, setup);
-            try
-            {
-                domain.DoCallBack(CollectByMemory);
-                Assert.Equal("0,1", domain.GetData("removed"));
-            }
-            finally
-            {
-                AppDomain.Unload(domain);
-                File.Delete(config);
-            }
+            Assert.Equal("0,1", TestDomain.Run(Config("Memory", 4), CollectByMemory));
         }
 
         private static void CollectByMemory()
         {
             // Six items of a million bytes against the 4 MB floor: the two least used go.
-            AppDomain.CurrentDomain.SetData("removed", FillWaitAndCollect(6, 2, i => new byte[1000 * 1000]));
+            AppDomain.CurrentDomain.SetData("result", FillWaitAndCollect(6, 2, i => new byte[1000 * 1000]));
+        }
+
+        internal static string Config(string unit, int size)
+        {
+            return "<configuration><appSettings><add key=\"CacheMaxUnit\" value=\"" + unit + "\" /><add key=\"CacheMaxSize\" value=\"" + size + "\" /></appSettings></configuration>";
         }
 
         /// <summary>Adds count items, reads all but the first unread ones, lets them age, collects

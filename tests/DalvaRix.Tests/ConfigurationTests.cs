@@ -5,22 +5,19 @@ using Xunit;
 
 namespace DalvaRix.Tests
 {
-    [Collection("Program config file")]
     public class AppConfigerTests
     {
         [Fact]
         public void GetAndSet_InTheProgramsOwnConfigFile()
         {
-            Assert.Equal("hello", AppConfiger.Get("Greeting"));
-            try
-            {
-                AppConfiger.Set("Greeting", "bonjour");
-                Assert.Equal("bonjour", AppConfiger.Get("Greeting"));
-            }
-            finally
-            {
-                AppConfiger.Set("Greeting", "hello");
-            }
+            Assert.Equal("hello,bonjour", TestDomain.Run("<configuration><appSettings><add key=\"Greeting\" value=\"hello\" /></appSettings></configuration>", GetSetGet));
+        }
+
+        private static void GetSetGet()
+        {
+            string before = AppConfiger.Get("Greeting");
+            AppConfiger.Set("Greeting", "bonjour");
+            AppDomain.CurrentDomain.SetData("result", before + "," + AppConfiger.Get("Greeting"));
         }
 
         [Fact]
