@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Runtime.Serialization;
 using System.Threading;
 using DalvaRix.Caching;
@@ -36,7 +38,8 @@ namespace DalvaRix.Tests
             {
                 using (var cache = new ObjectCache<string>())
                 {
-                    var expired = new List<string>();
+                    // The cache's own thread may drop some of them first, in any order.
+                    var expired = new ConcurrentBag<string>();
                     cache.OnCacheExpired = value => expired.Add(value);
                     cache.Set("past", "p", DateTime.Now.AddSeconds(-1));
                     cache.Set("future", "f", DateTime.Now.AddMinutes(5));
@@ -50,7 +53,7 @@ namespace DalvaRix.Tests
                     Assert.Equal("f", cache.Get("future"));
                     Assert.Null(cache.Get("file"));
                     Assert.Null(cache.Get("both"));
-                    Assert.Equal(new[] { "p", "d", "b" }, expired);
+                    Assert.Equal(new[] { "b", "d", "p" }, expired.OrderBy(value => value));
                 }
             }
             finally
