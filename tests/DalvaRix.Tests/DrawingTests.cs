@@ -7,20 +7,8 @@ using Xunit;
 
 namespace DalvaRix.Tests
 {
-    public class DrawingTests : IDisposable
+    public class DrawingTests : TempFolderTests
     {
-        private readonly string folder = Path.Combine(Path.GetTempPath(), "DalvaRix.Drawing." + Guid.NewGuid().ToString("N"));
-
-        public DrawingTests()
-        {
-            Directory.CreateDirectory(folder);
-        }
-
-        public void Dispose()
-        {
-            Directory.Delete(folder, true);
-        }
-
         private string Draw(string name, int width, int height, Action<Graphics> paint)
         {
             string path = Path.Combine(folder, name);

@@ -7,20 +7,8 @@ using Xunit;
 
 namespace DalvaRix.Tests
 {
-    public class ZipCompressorTests : IDisposable
+    public class ZipCompressorTests : TempFolderTests
     {
-        private readonly string folder = Path.Combine(Path.GetTempPath(), "DalvaRix.Zip." + Guid.NewGuid().ToString("N"));
-
-        public ZipCompressorTests()
-        {
-            Directory.CreateDirectory(folder);
-        }
-
-        public void Dispose()
-        {
-            Directory.Delete(folder, true);
-        }
-
         private string PathOf(params string[] parts)
         {
             return Path.Combine(new[] { folder }.Concat(parts).ToArray());
