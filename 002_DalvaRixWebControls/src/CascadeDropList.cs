@@ -399,7 +399,7 @@ namespace DalvaRix.Web.Controls
             {
                 for (int j = 0; j <= ListDataTable.Rows.Count - 1; j++)
                 {
-                    if (tempString.IndexOf("," + ListDataTable.Rows[j][this.ValueField].ToString()) > -1)
+                    if ((tempString + ",").IndexOf("," + ListDataTable.Rows[j][this.ValueField].ToString() + ",") > -1)
                     {
                         output.Write(this.ClientID + "_dl.AddSelectItem('" + ListDataTable.Rows[j][this.TextField].ToString() + "'," + "'" + ListDataTable.Rows[j][this.ParentField].ToString() + "'," + "'" + ListDataTable.Rows[j][this.ValueField].ToString() + "'" + ",'true');\r\n");
                     }

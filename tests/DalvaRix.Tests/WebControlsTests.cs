@@ -63,6 +63,7 @@ namespace DalvaRix.Tests
             table.Rows.Add("1", "Fruit", "0");
             table.Rows.Add("11", "Apple", "1");
             table.Rows.Add("12", "Pear", "1");
+            table.Rows.Add("111", "Crab apple", "1");
             table.Rows.Add("2", "Vegetable", "0");
             return InForm(new CascadeDropList
             {
@@ -103,6 +104,10 @@ namespace DalvaRix.Tests
             Assert.Contains("Drop_dl.InitControl();", html);
             Assert.Contains("<input type='hidden' name='Drop'>", html);
             Assert.Contains("CasecadeDropList_AttachEvent(document.getElementById(\"Go\"), \"click\", SetDropListText_Drop, null);", html);
+
+            html = Render(Kinds("1,111"));
+            Assert.Contains("Drop_dl.AddSelectItem('Apple','1','11');", html);
+            Assert.Contains("Drop_dl.AddSelectItem('Crab apple','1','111','true');", html);
         }
 
         [Fact]
