@@ -3,6 +3,7 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.Serialization;
 using System.Threading;
 using DalvaRix.Caching;
@@ -27,6 +28,10 @@ namespace DalvaRix.Tests
                 Assert.False(cache.Contains("a"));
                 Assert.Null(cache.Get("a"));
                 Assert.Equal(new[] { "avocado" }, expired);
+
+                // The cache's own thread must not keep the process alive when Dispose is never called.
+                var thread = (Thread)typeof(ObjectCache<string>).GetField("checkCacheThread", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(cache);
+                Assert.True(thread.IsBackground);
             }
         }
 

@@ -14,6 +14,7 @@ namespace DalvaRix.Tests
             Assert.True(SqlInjectDetection.Check("x'"));
             Assert.True(SqlInjectDetection.Check("a;b"));
             Assert.False(SqlInjectDetection.Check("selection"));
+            Assert.True(SqlInjectDetection.Check("DROP TABLE users"));
         }
 
         [Fact]
@@ -22,6 +23,8 @@ namespace DalvaRix.Tests
             Assert.Equal("a  11 ", SqlInjectDetection.Filter(" a' or 1=1; -- "));
             Assert.Equal("  from users", SqlInjectDetection.Filter("select * from users"));
             Assert.Equal("plain", SqlInjectDetection.Filter("plain"));
+            Assert.Equal("  from users", SqlInjectDetection.Filter("SELECT * from users"));
+            Assert.Equal("Gordon ordered candy", SqlInjectDetection.Filter("Gordon ordered candy"));
         }
     }
 }

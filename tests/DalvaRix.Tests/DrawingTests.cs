@@ -16,7 +16,7 @@ namespace DalvaRix.Tests
             using (Graphics g = Graphics.FromImage(bitmap))
             {
                 paint(g);
-                bitmap.Save(path, ImageFormat.Png);
+                bitmap.Save(path, name.EndsWith(".gif") ? ImageFormat.Gif : ImageFormat.Png);
             }
             return path;
         }
@@ -55,8 +55,8 @@ namespace DalvaRix.Tests
                     Assert.Equal(size.Item3, image.Size);
                 }
             }
-            // Stretched, the whole picture stays; cut, only the red middle square.
-            Assert.Equal(Color.Lime.ToArgb(), Pixel(Path.Combine(folder, "SpecifiedWidthAndHeight.png"), 2, 20).ToArgb());
+            // Cut to the same shape, only the red middle square stays.
+            Assert.Equal(Color.Red.ToArgb(), Pixel(Path.Combine(folder, "SpecifiedWidthAndHeight.png"), 2, 20).ToArgb());
             Assert.Equal(Color.Red.ToArgb(), Pixel(Path.Combine(folder, "Intercept.png"), 2, 20).ToArgb());
             Assert.Equal(Color.Red.ToArgb(), Pixel(Path.Combine(folder, "Intercept.png"), 37, 20).ToArgb());
         }
@@ -123,6 +123,23 @@ namespace DalvaRix.Tests
             }
             Assert.True(inside > 10, "pixels drawn near (60, 5): " + inside);
             Assert.Equal(0, outside);
+        }
+
+        [Fact]
+        public void WaterMarker_MarksAGif_AndLeavesTheFontToItsCaller()
+        {
+            string source = Draw("base.gif", 40, 20, g => g.Clear(Color.White));
+            string mark = Draw("mark.png", 10, 10, g => g.Clear(Color.Red));
+            using (var font = new Font(FontFamily.GenericSansSerif, 12, GraphicsUnit.Pixel))
+            {
+                WaterMarker.AddWords(source, Path.Combine(folder, "words.gif"), "W", Color.Black, font, 0, 0);
+                WaterMarker.AddWords(source, Path.Combine(folder, "words.gif"), "W", Color.Black, font, 0, 0);
+            }
+            string output = Path.Combine(folder, "marked.gif");
+            WaterMarker.AddImage(source, mark, output, WatermarkPosition.TopLeft, 0, 0);
+            // The GIF's palette may shift the red a little.
+            Color marked = Pixel(output, 5, 5);
+            Assert.True(marked.R > 200 && marked.G < 50 && marked.B < 50, "pixel at (5, 5): " + marked);
         }
     }
 }

@@ -52,6 +52,32 @@ namespace DalvaRix.Tests
                 File.Delete(path);
             }
         }
+
+        [Fact]
+        public void KeyAttributeLookups_SkipElementsWithoutIt()
+        {
+            string path = Path.GetTempFileName();
+            try
+            {
+                File.WriteAllText(path, "<root><user>Guy</user><user id=\"1\" role=\"admin\">Ann</user></root>");
+                using (var op = new XOperator(path))
+                {
+                    Assert.Equal("admin", op.GetNodeAttribute("user", "id", "1", "role"));
+                    Assert.Equal("Ann", op.GetNodeValue("user", "id", "1"));
+                    op.SetNodeValue("user", "id", "1", "Anna");
+                    op.SetNodeAttribute("user", "id", "1", "role", "editor");
+                    Assert.Equal("Anna", op.GetNodeValue("root", "user", "id", "1"));
+                    Assert.Equal("editor", op.GetNodeAttribute("root", "user", "id", "1", "role"));
+                    op.RemoveNode("user", "id", "1");
+                    op.Save();
+                }
+                Assert.Equal("<root><user>Guy</user></root>", XDocument.Load(path).ToString(SaveOptions.DisableFormatting));
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
     }
 
     public class XSerializerTests

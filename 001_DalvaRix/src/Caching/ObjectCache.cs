@@ -22,6 +22,7 @@ namespace DalvaRix.Caching
         {
             cacheDicionary = new ConcurrentDictionary<string, Lazy<CacheItem<T>>>();
             checkCacheThread = new Thread(new ThreadStart(this.UpdateCache));
+            checkCacheThread.IsBackground = true;
             checkCacheThread.Start();
         }
 

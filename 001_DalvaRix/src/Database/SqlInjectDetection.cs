@@ -1,4 +1,5 @@
 using System;
+using System.Text.RegularExpressions;
 
 namespace DalvaRix.Database
 {
@@ -25,7 +26,7 @@ namespace DalvaRix.Database
 
             foreach (string s in inStrArray)
             {
-                if (inStr.Contains(" " + s) || inStr.Contains(s + " "))
+                if (inStr.IndexOf(" " + s, StringComparison.OrdinalIgnoreCase) >= 0 || inStr.IndexOf(s + " ", StringComparison.OrdinalIgnoreCase) >= 0)
                 {
                     return true;
                 }
@@ -52,28 +53,35 @@ namespace DalvaRix.Database
         {
             
             str = str.Trim();
-            str = str.Replace("'", string.Empty);
-            str = str.Replace(";", string.Empty);
-            str = str.Replace("--", string.Empty);
-            str = str.Replace("=", string.Empty);
-            str = str.Replace("and", string.Empty);
-            str = str.Replace("exec", string.Empty);
-            str = str.Replace("insert", string.Empty);
-            str = str.Replace("select", string.Empty);
-            str = str.Replace("delete", string.Empty);
-            str = str.Replace("update", string.Empty);
-            str = str.Replace("chr", string.Empty);
-            str = str.Replace("mid", string.Empty);
-            str = str.Replace("master", string.Empty);
-            str = str.Replace("or", string.Empty);
-            str = str.Replace("truncate", string.Empty);
-            str = str.Replace("char", string.Empty);
-            str = str.Replace("declare", string.Empty);
-            str = str.Replace("join", string.Empty);
-            str = str.Replace("count", string.Empty);
-            str = str.Replace("*", string.Empty);
-            str = str.Replace("%", string.Empty);
-            str = str.Replace("union", string.Empty);
+            // A removal can join the text around it into a new keyword, so filter until nothing changes.
+            string before;
+            do
+            {
+                before = str;
+                str = str.Replace("'", string.Empty);
+                str = str.Replace(";", string.Empty);
+                str = str.Replace("--", string.Empty);
+                str = str.Replace("=", string.Empty);
+                str = Regex.Replace(str, @"\band\b", string.Empty, RegexOptions.IgnoreCase);
+                str = Regex.Replace(str, @"\bexec\b", string.Empty, RegexOptions.IgnoreCase);
+                str = Regex.Replace(str, @"\binsert\b", string.Empty, RegexOptions.IgnoreCase);
+                str = Regex.Replace(str, @"\bselect\b", string.Empty, RegexOptions.IgnoreCase);
+                str = Regex.Replace(str, @"\bdelete\b", string.Empty, RegexOptions.IgnoreCase);
+                str = Regex.Replace(str, @"\bupdate\b", string.Empty, RegexOptions.IgnoreCase);
+                str = Regex.Replace(str, @"\bchr\b", string.Empty, RegexOptions.IgnoreCase);
+                str = Regex.Replace(str, @"\bmid\b", string.Empty, RegexOptions.IgnoreCase);
+                str = Regex.Replace(str, @"\bmaster\b", string.Empty, RegexOptions.IgnoreCase);
+                str = Regex.Replace(str, @"\bor\b", string.Empty, RegexOptions.IgnoreCase);
+                str = Regex.Replace(str, @"\btruncate\b", string.Empty, RegexOptions.IgnoreCase);
+                str = Regex.Replace(str, @"\bchar\b", string.Empty, RegexOptions.IgnoreCase);
+                str = Regex.Replace(str, @"\bdeclare\b", string.Empty, RegexOptions.IgnoreCase);
+                str = Regex.Replace(str, @"\bjoin\b", string.Empty, RegexOptions.IgnoreCase);
+                str = Regex.Replace(str, @"\bcount\b", string.Empty, RegexOptions.IgnoreCase);
+                str = str.Replace("*", string.Empty);
+                str = str.Replace("%", string.Empty);
+                str = Regex.Replace(str, @"\bunion\b", string.Empty, RegexOptions.IgnoreCase);
+            }
+            while (str != before);
             return str;
         }
         #endregion

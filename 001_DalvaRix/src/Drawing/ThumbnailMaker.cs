@@ -53,6 +53,7 @@ namespace DalvaRix.Drawing
                     case ThumbnailMode.SpecifiedHeight:
                         newWidth = originalImage.Width * height / originalImage.Height;
                         break;
+                    case ThumbnailMode.SpecifiedWidthAndHeight:
                     case ThumbnailMode.Intercept://指定高宽裁减（不变形）               
                         if ((double)originalImage.Width / (double)originalImage.Height > (double)newWidth / (double)newHeight)
                         {

@@ -29,7 +29,7 @@ namespace DalvaRix.Drawing
             Brush brush = null;
             try
             {
-                image = Image.FromFile(sourcePath);
+                image = ToTrueColor(Image.FromFile(sourcePath));
 
                 string fileextname = sourcePath.Substring(sourcePath.LastIndexOf('.') + 1).ToLower();
                 if ("jpg,gif,png,ico,bmp".IndexOf(fileextname) < 0)
@@ -56,10 +56,6 @@ namespace DalvaRix.Drawing
                 {
                     brush.Dispose();
                 }
-                if (font != null)
-                {
-                    font.Dispose();
-                }
                 if (g != null)
                 {
                     g.Dispose();
@@ -68,6 +64,21 @@ namespace DalvaRix.Drawing
                 {
                     image.Dispose();
                 }
+            }
+        }
+
+        /// <summary>
+        /// 索引色图片（如GIF）不能创建画笔，换成真彩色的副本
+        /// </summary>
+        private static Image ToTrueColor(Image image)
+        {
+            if ((image.PixelFormat & PixelFormat.Indexed) == 0)
+            {
+                return image;
+            }
+            using (image)
+            {
+                return new Bitmap(image);
             }
         }
         #endregion
@@ -89,7 +100,7 @@ namespace DalvaRix.Drawing
             Image watermark = null;
             try
             {
-                image = Image.FromFile(sourcePath);
+                image = ToTrueColor(Image.FromFile(sourcePath));
 
                 string fileextname = sourcePath.Substring(sourcePath.LastIndexOf('.') + 1).ToLower();
                 if ("jpg,gif,png,ico,bmp".IndexOf(fileextname) < 0)

@@ -258,9 +258,9 @@ namespace DalvaRix.IO
             // The folder name is the text after the last directory separator, so folderFullPath
             // must not end in a separator, or the name would be empty.
             string folderName = folderFullPath.Substring(folderFullPath.LastIndexOf(Path.DirectorySeparatorChar) + 1);
-            // The trailing "/" makes this a directory entry. Path.Combine joins with the directory
-            // separator, so on Windows a nested folder gets a name such as "docs\\sub/".
-            ZipEntry ZipEntry = new ZipEntry(Path.Combine(parentFolderName, folderName + "/"));
+            // The trailing "/" makes this a directory entry. Names are joined with "/", the zip
+            // format's separator on every platform, so a nested folder gets a name such as "docs/sub/".
+            ZipEntry ZipEntry = new ZipEntry(parentFolderName + folderName + "/");
             zipStream.PutNextEntry(ZipEntry);
             zipStream.Flush();
             // GetFileSystemEntries returns files and subfolders together, and Directory.Exists
@@ -270,15 +270,15 @@ namespace DalvaRix.IO
             {
                 if (Directory.Exists(file))
                 {
-                    // Each level passes parent plus its own name, so the path builds up:
-                    // "C:\\docs\\sub\\f.txt" becomes entry "docs\\sub/f.txt".
-                    ZipSetp(file, zipStream, Path.Combine(parentFolderName, folderName));
+                    // Each level passes parent plus its own name and "/", so the path builds up:
+                    // "C:\\docs\\sub\\f.txt" becomes entry "docs/sub/f.txt".
+                    ZipSetp(file, zipStream, parentFolderName + folderName + "/");
                 }
                 else
                 {
                     using (FileStream FileStream = File.OpenRead(file))
                     {
-                        ZipEntry = new ZipEntry(Path.Combine(parentFolderName, folderName + "/" + Path.GetFileName(file)));
+                        ZipEntry = new ZipEntry(parentFolderName + folderName + "/" + Path.GetFileName(file));
                         // The entry time is the moment of zipping, not the file's own modification
                         // time.
                         ZipEntry.DateTime = DateTime.Now;

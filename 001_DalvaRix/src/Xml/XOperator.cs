@@ -89,7 +89,7 @@ namespace DalvaRix.Xml
             string result = string.Empty;
             if (!string.IsNullOrEmpty(keyAttrName))
             {
-                XElement xx = doc.Descendants(nodeName).Where(xml => xml.Attribute(keyAttrName).Value == keyAttrValue).FirstOrDefault();
+                XElement xx = doc.Descendants(nodeName).Where(xml => (string)xml.Attribute(keyAttrName) == keyAttrValue).FirstOrDefault();
                 if (xx != null)
                 {
                     result = xx.Attribute(targetAttrValue).Value;
@@ -120,7 +120,7 @@ namespace DalvaRix.Xml
             string result = string.Empty;
             if (!string.IsNullOrEmpty(keyAttrName))
             {
-                XElement xx = doc.Descendants(parentNodeName).Descendants(nodeName).Where(xml => xml.Attribute(keyAttrName).Value == keyAttrValue).FirstOrDefault();
+                XElement xx = doc.Descendants(parentNodeName).Descendants(nodeName).Where(xml => (string)xml.Attribute(keyAttrName) == keyAttrValue).FirstOrDefault();
                 if (xx != null)
                 {
                     result = xx.Attribute(targetAttrValue).Value;
@@ -149,7 +149,7 @@ namespace DalvaRix.Xml
             string result = string.Empty;
             if (!string.IsNullOrEmpty(attrName))
             {
-                XElement xx = doc.Descendants(nodeName).Where(xml => xml.Attribute(attrName).Value == attrValue).FirstOrDefault();
+                XElement xx = doc.Descendants(nodeName).Where(xml => (string)xml.Attribute(attrName) == attrValue).FirstOrDefault();
                 if (xx != null)
                 {
                     result = xx.Value;
@@ -179,7 +179,7 @@ namespace DalvaRix.Xml
             string result = string.Empty;
             if (!string.IsNullOrEmpty(attrName))
             {
-                XElement xx = doc.Descendants(parentNodeName).Descendants(nodeName).Where(xml => xml.Attribute(attrName).Value == attrValue).FirstOrDefault();
+                XElement xx = doc.Descendants(parentNodeName).Descendants(nodeName).Where(xml => (string)xml.Attribute(attrName) == attrValue).FirstOrDefault();
                 if (xx != null)
                 {
                     result = xx.Value;
@@ -208,7 +208,7 @@ namespace DalvaRix.Xml
             IEnumerable<XElement> myIEs;
             if (!string.IsNullOrEmpty(attrName))
             {
-                myIEs = doc.Descendants(nodeName).Where(xml => xml.Attribute(attrName).Value == attrValue);
+                myIEs = doc.Descendants(nodeName).Where(xml => (string)xml.Attribute(attrName) == attrValue);
             }
             else
             {
@@ -233,7 +233,7 @@ namespace DalvaRix.Xml
             IEnumerable<XElement> myIEs;
             if (!string.IsNullOrEmpty(attrName))
             {
-                myIEs = doc.Descendants(nodeName).Where(xml => xml.Attribute(attrName).Value == attrValue);
+                myIEs = doc.Descendants(nodeName).Where(xml => (string)xml.Attribute(attrName) == attrValue);
             }
             else
             {
@@ -272,7 +272,7 @@ namespace DalvaRix.Xml
             IEnumerable<XElement> myIEs;
             if (!string.IsNullOrEmpty(attrName))
             {
-                myIEs = doc.Descendants(parentNodeName).Descendants(nodeName).Where(xml => xml.Attribute(attrName).Value == attrValue);
+                myIEs = doc.Descendants(parentNodeName).Descendants(nodeName).Where(xml => (string)xml.Attribute(attrName) == attrValue);
             }
             else
             {
@@ -298,7 +298,7 @@ namespace DalvaRix.Xml
             IEnumerable<XElement> myIEs;
             if (!string.IsNullOrEmpty(attrName))
             {
-                myIEs = doc.Descendants(parentNodeName).Descendants(nodeName).Where(xml => xml.Attribute(attrName).Value == attrValue);
+                myIEs = doc.Descendants(parentNodeName).Descendants(nodeName).Where(xml => (string)xml.Attribute(attrName) == attrValue);
             }
             else
             {
@@ -337,7 +337,7 @@ namespace DalvaRix.Xml
             IEnumerable<XElement> myIEs;
             if (!string.IsNullOrEmpty(keyAttrName))
             {
-                myIEs = doc.Descendants(nodeName).Where(xml => xml.Attribute(keyAttrName).Value == keyAttrValue);
+                myIEs = doc.Descendants(nodeName).Where(xml => (string)xml.Attribute(keyAttrName) == keyAttrValue);
             }
             else
             {
@@ -364,7 +364,7 @@ namespace DalvaRix.Xml
             IEnumerable<XElement> myIEs;
             if (!string.IsNullOrEmpty(keyAttrName))
             {
-                myIEs = doc.Descendants(parentNodeName).Descendants(nodeName).Where(xml => xml.Attribute(keyAttrName).Value == keyAttrValue);
+                myIEs = doc.Descendants(parentNodeName).Descendants(nodeName).Where(xml => (string)xml.Attribute(keyAttrName) == keyAttrValue);
             }
             else
             {
@@ -423,7 +423,7 @@ namespace DalvaRix.Xml
         /// <param name="attrValue">属性值</param>
         public void RemoveNode(string nodeName, string attrName, string attrValue)
         {
-            IEnumerable<XElement> myIEs = doc.Descendants(nodeName).Where(xml => xml.Attribute(attrName).Value == attrValue);
+            IEnumerable<XElement> myIEs = doc.Descendants(nodeName).Where(xml => (string)xml.Attribute(attrName) == attrValue);
             List<XElement> myXElements = new List<XElement>();
             foreach (XElement myXElement in myIEs)
             {
