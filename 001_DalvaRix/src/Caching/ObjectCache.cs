@@ -30,11 +30,11 @@ namespace DalvaRix.Caching
 
         public void Dispose()
         {
-            if (checkCacheThread != null || checkCacheThread.IsAlive)
+            if (checkCacheThread != null && checkCacheThread.IsAlive)
             {
                 checkCacheThread.Abort();
             }
-            cacheDicionary.Clear();
+            cacheDicionary?.Clear();
             cacheDicionary = null;
         }
 

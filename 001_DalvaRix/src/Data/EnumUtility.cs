@@ -36,7 +36,7 @@ namespace DalvaRix.Data
                     if (field.FieldType.IsEnum)
                     {
                         DataRow row = dt.NewRow();
-                        row["Value"] = Convert.ToString((int)enumType.InvokeMember(field.Name, BindingFlags.GetField, null, null, null));
+                        row["Value"] = ((Enum)enumType.InvokeMember(field.Name, BindingFlags.GetField, null, null, null)).ToString("D");
                         //获取描述属性
                         object[] objs = field.GetCustomAttributes(DescriptionAttributeType, true);
                         if (objs.Length > 0)

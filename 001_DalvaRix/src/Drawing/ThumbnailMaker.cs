@@ -29,7 +29,7 @@ namespace DalvaRix.Drawing
             {
                 originalImage = Image.FromFile(originalImagePath);
                 string fileextname = originalImagePath.Substring(originalImagePath.LastIndexOf('.') + 1).ToLower();
-                if ("jpg,gif,png,ico,bmp".IndexOf(fileextname) < 0)
+                if (",jpg,gif,png,ico,bmp,".IndexOf("," + fileextname + ",") < 0)
                 {
                     throw new ArgumentOutOfRangeException("originalImagePath", "原始图片的格式不能处理，只能处理后缀名为（jpg,gif,png,ico,bmp）的文件。");
                 }

@@ -32,7 +32,7 @@ namespace DalvaRix.Drawing
                 image = ToTrueColor(Image.FromFile(sourcePath));
 
                 string fileextname = sourcePath.Substring(sourcePath.LastIndexOf('.') + 1).ToLower();
-                if ("jpg,gif,png,ico,bmp".IndexOf(fileextname) < 0)
+                if (",jpg,gif,png,ico,bmp,".IndexOf("," + fileextname + ",") < 0)
                 {
                     throw new ArgumentOutOfRangeException("sourcePath", "原始图片的格式不能处理，只能处理后缀名为（jpg,gif,png,ico,bmp）的文件。");
                 }
@@ -103,7 +103,7 @@ namespace DalvaRix.Drawing
                 image = ToTrueColor(Image.FromFile(sourcePath));
 
                 string fileextname = sourcePath.Substring(sourcePath.LastIndexOf('.') + 1).ToLower();
-                if ("jpg,gif,png,ico,bmp".IndexOf(fileextname) < 0)
+                if (",jpg,gif,png,ico,bmp,".IndexOf("," + fileextname + ",") < 0)
                 {
                     throw new ArgumentOutOfRangeException("sourcePath", "原始图片的格式不能处理，只能处理后缀名为（jpg,gif,png,ico,bmp）的文件。");
                 }

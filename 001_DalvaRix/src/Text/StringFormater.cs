@@ -64,9 +64,10 @@ namespace DalvaRix.Text
             {
                 outLength += IsHalfWord(chars[i].ToString()) ? 1 : 2;
 
-                // Hitting the width exactly keeps the current character and adds the suffix, even
-                // when it is the last one. With length 2, "ab" returns "ab" plus the suffix.
-                if (outLength == length)
+                // Hitting the width exactly keeps the current character and adds the suffix, unless
+                // it is the last one: nothing is cut then. With length 2, "abc" returns "ab" plus the
+                // suffix and "ab" returns "ab".
+                if (outLength == length && i < chars.Length - 1)
                 {
                     return str.Substring(0, i + 1) + suffix;
                 }
@@ -75,7 +76,7 @@ namespace DalvaRix.Text
                     return str.Substring(0, i) + suffix;
                 }
             }
-            // Reached only when the total width stays below length; the string comes back
+            // Reached only when the total width does not exceed length; the string comes back
             // unchanged, with no suffix.
             return str;
         }
@@ -98,7 +99,7 @@ namespace DalvaRix.Text
             {
                 outLength += IsHalfWord(chars[i].ToString()) ? 1 : 2;
 
-                if (outLength == length)
+                if (outLength == length && i > 0)
                 {
                     return prefix + str.Substring(i);
                 }
@@ -125,13 +126,13 @@ namespace DalvaRix.Text
 
             int outLength = 0;
 
-            // Measures and cuts exactly as CutStr does, including adding the suffix when the width
-            // is hit exactly at the last character.
+            // Measures and cuts exactly as CutStr does, adding no suffix when the width is hit
+            // exactly at the last character.
             for (int i = 0; i < chars.Length; i++)
             {
                 outLength += IsHalfWord(chars[i].ToString()) ? 1 : 2;
 
-                if (outLength == length)
+                if (outLength == length && i < chars.Length - 1)
                 {
                     return str.Substring(0, i + 1) + suffix;
                 }

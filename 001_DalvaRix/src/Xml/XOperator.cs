@@ -92,7 +92,7 @@ namespace DalvaRix.Xml
                 XElement xx = doc.Descendants(nodeName).Where(xml => (string)xml.Attribute(keyAttrName) == keyAttrValue).FirstOrDefault();
                 if (xx != null)
                 {
-                    result = xx.Attribute(targetAttrValue).Value;
+                    result = (string)xx.Attribute(targetAttrValue) ?? string.Empty;
                 }
             }
             else
@@ -100,7 +100,7 @@ namespace DalvaRix.Xml
                 XElement xx = doc.Descendants(nodeName).Select(xml => xml).FirstOrDefault();
                 if (xx != null)
                 {
-                    result = xx.Attribute(targetAttrValue).Value;
+                    result = (string)xx.Attribute(targetAttrValue) ?? string.Empty;
                 }
             }
             return result;
@@ -123,7 +123,7 @@ namespace DalvaRix.Xml
                 XElement xx = doc.Descendants(parentNodeName).Descendants(nodeName).Where(xml => (string)xml.Attribute(keyAttrName) == keyAttrValue).FirstOrDefault();
                 if (xx != null)
                 {
-                    result = xx.Attribute(targetAttrValue).Value;
+                    result = (string)xx.Attribute(targetAttrValue) ?? string.Empty;
                 }
             }
             else
@@ -131,7 +131,7 @@ namespace DalvaRix.Xml
                 XElement xx = doc.Descendants(parentNodeName).Descendants(nodeName).Select(xml => xml).FirstOrDefault();
                 if (xx != null)
                 {
-                    result = xx.Attribute(targetAttrValue).Value;
+                    result = (string)xx.Attribute(targetAttrValue) ?? string.Empty;
                 }
             }
             return result;
