@@ -148,7 +148,7 @@ namespace DalvaRix.Web.Controls
             {
                 DataTable dt = null;
 
-                if (GetCache(this.ID + "DropAreaDataTable") == null)
+                if (GetCache(this.ID + "DropAreaDataTable" + ShowLevel) == null)
                 {
                     dt = new DataTable();
                     dt.Columns.Add(new DataColumn("PK_Area", System.Type.GetType("System.String")));
@@ -211,11 +211,11 @@ namespace DalvaRix.Web.Controls
 
                     reader.Close();
 
-                    SetCache(this.ID + "DropAreaDataTable", dt);
+                    SetCache(this.ID + "DropAreaDataTable" + ShowLevel, dt);
                 }
                 else
                 {
-                    dt = (DataTable)GetCache(this.ID + "DropAreaDataTable");
+                    dt = (DataTable)GetCache(this.ID + "DropAreaDataTable" + ShowLevel);
                 }
 
                 return dt;

@@ -1,4 +1,5 @@
 using System;
+using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Collections.Specialized;
@@ -302,7 +303,7 @@ namespace DalvaRix.Web.Controls
                 for (int i = 0; i <= selectItems.Length - 1; i++)
                 {
                     tempS = postCollection[this.ClientID + "_" + selectItems[i]];
-                    if (tempS != string.Empty)
+                    if (!string.IsNullOrEmpty(tempS))
                     {
                         tt.Append(tempS).Append(",");
                     }
@@ -401,11 +402,11 @@ namespace DalvaRix.Web.Controls
                 {
                     if ((tempString + ",").IndexOf("," + ListDataTable.Rows[j][this.ValueField].ToString() + ",") > -1)
                     {
-                        output.Write(this.ClientID + "_dl.AddSelectItem('" + ListDataTable.Rows[j][this.TextField].ToString() + "'," + "'" + ListDataTable.Rows[j][this.ParentField].ToString() + "'," + "'" + ListDataTable.Rows[j][this.ValueField].ToString() + "'" + ",'true');\r\n");
+                        output.Write(this.ClientID + "_dl.AddSelectItem('" + HttpUtility.JavaScriptStringEncode(ListDataTable.Rows[j][this.TextField].ToString()) + "'," + "'" + HttpUtility.JavaScriptStringEncode(ListDataTable.Rows[j][this.ParentField].ToString()) + "'," + "'" + HttpUtility.JavaScriptStringEncode(ListDataTable.Rows[j][this.ValueField].ToString()) + "'" + ",'true');\r\n");
                     }
                     else
                     {
-                        output.Write(this.ClientID + "_dl.AddSelectItem('" + ListDataTable.Rows[j][this.TextField].ToString() + "'," + "'" + ListDataTable.Rows[j][this.ParentField].ToString() + "'," + "'" + ListDataTable.Rows[j][this.ValueField].ToString() + "'" + ");\r\n");
+                        output.Write(this.ClientID + "_dl.AddSelectItem('" + HttpUtility.JavaScriptStringEncode(ListDataTable.Rows[j][this.TextField].ToString()) + "'," + "'" + HttpUtility.JavaScriptStringEncode(ListDataTable.Rows[j][this.ParentField].ToString()) + "'," + "'" + HttpUtility.JavaScriptStringEncode(ListDataTable.Rows[j][this.ValueField].ToString()) + "'" + ");\r\n");
                     }
                 }
             }
@@ -481,6 +482,7 @@ namespace DalvaRix.Web.Controls
 
         protected override void OnPreRender(EventArgs e)
         {
+            base.OnPreRender(e);
             this.RenderScript();
         }
 

@@ -25,7 +25,7 @@ namespace DalvaRix.Web.Controls
 
         [Bindable(true)]
         [Category("Appearance")]
-        [DefaultValue(typeof(Color), "Gray")]
+        [DefaultValue(typeof(Color), "Black")]
         [Description("Fieldset的边框颜色")]
         [Browsable(true)]
         public Color FieldsetBorderColor
@@ -50,7 +50,7 @@ namespace DalvaRix.Web.Controls
 
         [Bindable(true)]
         [Category("Appearance")]
-        [DefaultValue("这里是标题")]
+        [DefaultValue("")]
         [Description("Fieldset的标题")]
         [Browsable(true)]
         [Localizable(true)]
@@ -76,7 +76,7 @@ namespace DalvaRix.Web.Controls
         
         [Bindable(true)]
         [Category("Appearance")]
-        [DefaultValue("这里是内容。")]
+        [DefaultValue("")]
         [Description("Fieldset的内容")]
         [Browsable(true)]
         [Localizable(true)]
@@ -102,7 +102,7 @@ namespace DalvaRix.Web.Controls
 
         [Bindable(true)]
         [Category("Appearance")]
-        [DefaultValue(typeof(System.Web.UI.WebControls.Unit), "100%")]
+        [DefaultValue(typeof(System.Web.UI.WebControls.Unit), "")]
         [Description("Fieldset的宽度")]
         [Browsable(true)]
         public System.Web.UI.WebControls.Unit FieldsetWidth
@@ -127,7 +127,7 @@ namespace DalvaRix.Web.Controls
 
         [Bindable(true)]
         [Category("Appearance")]
-        [DefaultValue(typeof(System.Web.UI.WebControls.Unit), "60")]
+        [DefaultValue(typeof(System.Web.UI.WebControls.Unit), "")]
         [Description("Fieldset的高度")]
         [Browsable(true)]
         public System.Web.UI.WebControls.Unit FieldsetHeight

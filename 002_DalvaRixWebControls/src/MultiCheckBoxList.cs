@@ -32,6 +32,7 @@ namespace DalvaRix.Web.Controls {
                 return retValues;
             }
             set {
+                this.ClearSelection();
                 if (value != string.Empty) {
                     string[] selectValues = value.Split(',');
                     for (int i = 0; i <= this.Items.Count - 1; i++) {
@@ -64,6 +65,7 @@ namespace DalvaRix.Web.Controls {
                 return retTexts;
             }
             set {
+                this.ClearSelection();
                 if (value != string.Empty) {
                     string[] selectTexts = value.Split(',');
                     for (int i = 0; i <= this.Items.Count - 1; i++) {
@@ -94,6 +96,7 @@ namespace DalvaRix.Web.Controls {
                 return retSelectedItems;
             }
             set {
+                this.ClearSelection();
                 ListItemCollection selectItems = value;
                 for (int i = 0; i <= this.Items.Count - 1; i++) {
                     for (int j = 0; j <= selectItems.Count - 1; j++) {

@@ -64,6 +64,7 @@ namespace DalvaRix.Tests
             table.Rows.Add("11", "Apple", "1");
             table.Rows.Add("12", "Pear", "1");
             table.Rows.Add("111", "Crab apple", "1");
+            table.Rows.Add("13", "Ox'heart", "1");
             table.Rows.Add("2", "Vegetable", "0");
             return InForm(new CascadeDropList
             {
@@ -101,6 +102,7 @@ namespace DalvaRix.Tests
             Assert.Contains("Drop_dl.AddSelectItem('Apple','1','11','true');", html);
             Assert.Contains("Drop_dl.AddSelectItem('Pear','1','12');", html);
             Assert.Contains("Drop_dl.AddSelectItem('Vegetable','0','2');", html);
+            Assert.Contains("Drop_dl.AddSelectItem('Ox\\u0027heart','1','13');", html);
             Assert.Contains("Drop_dl.InitControl();", html);
             Assert.Contains("<input type='hidden' name='Drop'>", html);
             Assert.Contains("CasecadeDropList_AttachEvent(document.getElementById(\"Go\"), \"click\", SetDropListText_Drop, null);", html);
@@ -149,6 +151,9 @@ namespace DalvaRix.Tests
             Assert.DoesNotContain("_DP1_county", cities);
             Assert.Contains("AddSelectItem('广州市','440000','440100');", cities);
             Assert.DoesNotContain("天河区", cities);
+
+            // The same ID with another ShowLevel gets its own list of areas.
+            Assert.DoesNotContain("广州市", Render(InForm(new AreaDropList { ID = "Cities", ShowLevel = 1 })));
         }
 
         [Fact]
@@ -206,7 +211,9 @@ namespace DalvaRix.Tests
             Assert.Equal("r,b", list.SelectedValues);
             Assert.Equal("Red,Blue", list.SelectedTexts);
             list.SelectedTexts = "Green";
-            Assert.Equal(new[] { "r", "g", "b" }, list.SelectedItems.Cast<ListItem>().Select(i => i.Value));
+            Assert.Equal(new[] { "g" }, list.SelectedItems.Cast<ListItem>().Select(i => i.Value));
+            list.SelectedValues = "";
+            Assert.Equal(string.Empty, list.SelectedTexts);
 
             list.ClearSelection();
             list.SelectedItems = new ListItemCollection { new ListItem("Green", "g") };
