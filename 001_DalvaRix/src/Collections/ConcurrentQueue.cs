@@ -38,14 +38,14 @@ namespace DalvaRix.Collections
             }
             public int Size()
             {
-                ConcurrentQueue<T>.ConcurrentQueueElement header = this.GetHeader();
-                int num = 0;
+                ConcurrentQueueElement header = this.GetHeader();
+                int count = 0;
                 while (header != null)
                 {
                     header = header.Next;
-                    num++;
+                    count++;
                 }
-                return num;
+                return count;
             }
             public T GetValue()
             {
@@ -55,7 +55,7 @@ namespace DalvaRix.Collections
             {
                 this.value = value;
             }
-            public ConcurrentQueue<T>.ConcurrentQueueElement GetHeader()
+            public ConcurrentQueueElement GetHeader()
             {
                 if (this.prev != null)
                 {
@@ -63,7 +63,7 @@ namespace DalvaRix.Collections
                 }
                 return this;
             }
-            public ConcurrentQueue<T>.ConcurrentQueueElement GetFooter()
+            public ConcurrentQueueElement GetFooter()
             {
                 if (this.next != null)
                 {
@@ -71,7 +71,7 @@ namespace DalvaRix.Collections
                 }
                 return this;
             }
-            public void Insert(ConcurrentQueue<T>.ConcurrentQueueElement element)
+            public void Insert(ConcurrentQueueElement element)
             {
                 if (this.Prev != null)
                 {
@@ -81,7 +81,7 @@ namespace DalvaRix.Collections
                 this.Prev = element;
                 element.Next = this;
             }
-            public void Append(ConcurrentQueue<T>.ConcurrentQueueElement element)
+            public void Append(ConcurrentQueueElement element)
             {
                 if (this.Next != null)
                 {
@@ -95,7 +95,7 @@ namespace DalvaRix.Collections
             {
                 this.Remove(this);
             }
-            public void Remove(ConcurrentQueue<T>.ConcurrentQueueElement element)
+            public void Remove(ConcurrentQueueElement element)
             {
                 if (element.Prev != null)
                 {
@@ -111,7 +111,7 @@ namespace DalvaRix.Collections
             public override string ToString()
             {
                 StringBuilder stringBuilder = new StringBuilder();
-                for (ConcurrentQueue<T>.ConcurrentQueueElement next = this.GetHeader(); next != null; next = next.Next)
+                for (ConcurrentQueueElement next = this.GetHeader(); next != null; next = next.Next)
                 {
                     stringBuilder.Append("V:" + next.value + "  ");
                 }
@@ -119,13 +119,13 @@ namespace DalvaRix.Collections
             }
         }
         private readonly ReaderWriterLock locker = new ReaderWriterLock();
-        private ConcurrentQueue<T>.ConcurrentQueueElement header;
-        private ConcurrentQueue<T>.ConcurrentQueueElement footer;
+        private ConcurrentQueueElement header;
+        private ConcurrentQueueElement footer;
         public int Count
         {
             get
             {
-                this.locker.AcquireReaderLock(-1);
+                this.locker.AcquireReaderLock(Timeout.Infinite);
                 int result;
                 try
                 {
@@ -156,10 +156,10 @@ namespace DalvaRix.Collections
             {
                 throw new System.ArgumentNullException("item", "参数 item 为 null。");
             }
-            this.locker.AcquireWriterLock(-1);
+            this.locker.AcquireWriterLock(Timeout.Infinite);
             try
             {
-                ConcurrentQueue<T>.ConcurrentQueueElement concurrentQueueElement = this.header;
+                ConcurrentQueueElement concurrentQueueElement = this.header;
                 while (concurrentQueueElement != null)
                 {
                     if (concurrentQueueElement.GetValue().Equals(item))
@@ -189,7 +189,7 @@ namespace DalvaRix.Collections
         /// </summary>
         public void Clear()
         {
-            this.locker.AcquireWriterLock(-1);
+            this.locker.AcquireWriterLock(Timeout.Infinite);
             try
             {
                 this.header = null;
@@ -211,10 +211,10 @@ namespace DalvaRix.Collections
             {
                 throw new System.ArgumentNullException("item", "missing item");
             }
-            this.locker.AcquireReaderLock(-1);
+            this.locker.AcquireReaderLock(Timeout.Infinite);
             try
             {
-                ConcurrentQueue<T>.ConcurrentQueueElement concurrentQueueElement = this.header;
+                ConcurrentQueueElement concurrentQueueElement = this.header;
                 while (concurrentQueueElement != null)
                 {
                     if (concurrentQueueElement.GetValue().Equals(item))
@@ -236,7 +236,7 @@ namespace DalvaRix.Collections
         /// <returns></returns>
         public T Dequeue()
         {
-            this.locker.AcquireWriterLock(-1);
+            this.locker.AcquireWriterLock(Timeout.Infinite);
             T result;
             try
             {
@@ -246,7 +246,7 @@ namespace DalvaRix.Collections
                 }
                 else
                 {
-                    ConcurrentQueue<T>.ConcurrentQueueElement header = this.header;
+                    ConcurrentQueueElement header = this.header;
                     this.header = header.Next;
                     header.Remove();
                     result = header.GetValue();
@@ -268,10 +268,10 @@ namespace DalvaRix.Collections
             {
                 throw new System.ArgumentNullException("item", "参数 item 为 null。");
             }
-            this.locker.AcquireWriterLock(-1);
+            this.locker.AcquireWriterLock(Timeout.Infinite);
             try
             {
-                ConcurrentQueue<T>.ConcurrentQueueElement concurrentQueueElement = new ConcurrentQueue<T>.ConcurrentQueueElement(item);
+                ConcurrentQueueElement concurrentQueueElement = new ConcurrentQueueElement(item);
                 if (this.header == null)
                 {
                     this.header = concurrentQueueElement;
@@ -294,7 +294,7 @@ namespace DalvaRix.Collections
         /// <returns>Header element</returns>
         public T Peek()
         {
-            this.locker.AcquireReaderLock(-1);
+            this.locker.AcquireReaderLock(Timeout.Infinite);
             T result;
             try
             {
@@ -320,10 +320,10 @@ namespace DalvaRix.Collections
         public T[] ToArray()
         {
             var lst = new System.Collections.Generic.List<T>();
-            this.locker.AcquireReaderLock(-1);
+            this.locker.AcquireReaderLock(Timeout.Infinite);
             try
             {
-                ConcurrentQueue<T>.ConcurrentQueueElement concurrentQueueElement = this.header;
+                ConcurrentQueueElement concurrentQueueElement = this.header;
                 while (concurrentQueueElement != null)
                 {
                     lst.Add(concurrentQueueElement.GetValue());
