@@ -13,14 +13,14 @@ namespace DalvaRix.Caching
 {
     public sealed class ObjectCache<T> : IDisposable
     {
-        private ConcurrentDictionary<string, Lazy<CacheItem<T>>> cacheDicionary;
+        private ConcurrentDictionary<string, Lazy<CacheItem<T>>> cacheDictionary;
         private Thread checkCacheThread;
-        private const long MinBytes = 1024 * 1024;
+        private const long BytesPerMegabyte = 1024 * 1024;
         public delegate void CacheExpired(T obj);
 
         public ObjectCache()
         {
-            cacheDicionary = new ConcurrentDictionary<string, Lazy<CacheItem<T>>>();
+            cacheDictionary = new ConcurrentDictionary<string, Lazy<CacheItem<T>>>();
             checkCacheThread = new Thread(new ThreadStart(this.UpdateCache));
             checkCacheThread.IsBackground = true;
             checkCacheThread.Start();
@@ -34,8 +34,8 @@ namespace DalvaRix.Caching
             {
                 checkCacheThread.Abort();
             }
-            cacheDicionary?.Clear();
-            cacheDicionary = null;
+            cacheDictionary?.Clear();
+            cacheDictionary = null;
         }
 
         public T Get(string key)
@@ -46,10 +46,10 @@ namespace DalvaRix.Caching
             }
 
             Lazy<CacheItem<T>> cacheValue = null;
-            if (cacheDicionary.TryGetValue(key, out cacheValue))
+            if (cacheDictionary.TryGetValue(key, out cacheValue))
             {
                 CacheItem<T> item = cacheValue.Value;
-                if (!(item == null))
+                if (item != null)
                 {
                     item.Priority++;
                     item.LastUseTime = DateTime.Now;
@@ -74,7 +74,7 @@ namespace DalvaRix.Caching
 
             if (value.GetType().Attributes.HasFlag(System.Reflection.TypeAttributes.Serializable))
             {
-                cacheDicionary.AddOrUpdateSafe(key, k => new CacheItem<T>(key, value), (k, oldValue) => new CacheItem<T>(key, value));
+                cacheDictionary.AddOrUpdateSafe(key, k => new CacheItem<T>(key, value), (k, oldValue) => new CacheItem<T>(key, value));
             }
             else
             {
@@ -91,7 +91,7 @@ namespace DalvaRix.Caching
 
             if (value.GetType().Attributes.HasFlag(System.Reflection.TypeAttributes.Serializable))
             {
-                cacheDicionary.AddOrUpdateSafe(key, k => new CacheItem<T>(key, value, dependence), (k, oldValue) => new CacheItem<T>(key, value, dependence));
+                cacheDictionary.AddOrUpdateSafe(key, k => new CacheItem<T>(key, value, dependence), (k, oldValue) => new CacheItem<T>(key, value, dependence));
             }
             else
             {
@@ -107,7 +107,7 @@ namespace DalvaRix.Caching
             }
             if (value.GetType().Attributes.HasFlag(System.Reflection.TypeAttributes.Serializable))
             {
-                cacheDicionary.AddOrUpdateSafe(key, k => new CacheItem<T>(key, value, expirationTime), (k, oldValue) => new CacheItem<T>(key, value, expirationTime));
+                cacheDictionary.AddOrUpdateSafe(key, k => new CacheItem<T>(key, value, expirationTime), (k, oldValue) => new CacheItem<T>(key, value, expirationTime));
             }
             else
             {
@@ -124,7 +124,7 @@ namespace DalvaRix.Caching
 
             if (value.GetType().Attributes.HasFlag(System.Reflection.TypeAttributes.Serializable))
             {
-                cacheDicionary.AddOrUpdateSafe(key, k => new CacheItem<T>(key, value, expirationTime, dependence), (k, oldValue) => new CacheItem<T>(key, value, expirationTime, dependence));
+                cacheDictionary.AddOrUpdateSafe(key, k => new CacheItem<T>(key, value, expirationTime, dependence), (k, oldValue) => new CacheItem<T>(key, value, expirationTime, dependence));
             }
             else
             {
@@ -140,7 +140,7 @@ namespace DalvaRix.Caching
             }
 
             Lazy<CacheItem<T>> oldValue = null;
-            if (cacheDicionary.TryRemove(key, out oldValue))
+            if (cacheDictionary.TryRemove(key, out oldValue))
             {
                 if (this.OnCacheExpired != null)
                 {
@@ -153,7 +153,7 @@ namespace DalvaRix.Caching
 
         public bool Contains(string key)
         {
-            return cacheDicionary.ContainsKey(key);
+            return cacheDictionary.ContainsKey(key);
         }
 
         public void Collect()
@@ -174,12 +174,12 @@ namespace DalvaRix.Caching
 
         private void RemoveExpiredAndModified()
         {
-            if (cacheDicionary.Count > 0)
+            if (cacheDictionary.Count > 0)
             {
                 List<string> _removeList = new List<string>();
                 CacheItem<T> item;
 
-                foreach (var kvPar in this.cacheDicionary)
+                foreach (var kvPar in this.cacheDictionary)
                 {
                     item = kvPar.Value.Value;
                     if (item != null)
@@ -235,29 +235,29 @@ namespace DalvaRix.Caching
 
         private void RecoverByMemoryLimit(string maxSizeStr)
         {
-            long maxSize = 20 * 1024 * 1024;
+            long maxSize = 20 * BytesPerMegabyte;
             long parsedSize;
             if (long.TryParse(maxSizeStr, out parsedSize))
             {
-                maxSize = parsedSize * MinBytes;
+                maxSize = parsedSize * BytesPerMegabyte;
                 if (maxSize == 0)
                 {
                     return;
                 }
 
-                if (maxSize < 4 * 1024 * 1024) //最小为4M
+                if (maxSize < 4 * BytesPerMegabyte) //最小为4M
                 {
-                    maxSize = 4 * 1024 * 1024;
+                    maxSize = 4 * BytesPerMegabyte;
                 }
             }
 
-            var cacheSize = this.cacheDicionary.Sum(t => this.GetCacheSize(t.Value.Value));
+            var cacheSize = this.cacheDictionary.Sum(t => this.GetCacheSize(t.Value.Value));
             var needRemoveSize = cacheSize - maxSize;
 
             if (needRemoveSize > 0)
             {
                 long removeSize = 0;
-                var removeList = this.cacheDicionary.Where(t => t.Value.Value.LastUseTime.AddMinutes(10) < DateTime.Now).OrderBy(t => t.Value.Value.Priority);
+                var removeList = this.cacheDictionary.Where(t => t.Value.Value.LastUseTime.AddMinutes(10) < DateTime.Now).OrderBy(t => t.Value.Value.Priority);
 
                 foreach (var item in removeList)
                 {
@@ -271,7 +271,7 @@ namespace DalvaRix.Caching
 
                 if (removeSize < needRemoveSize)
                 {
-                    removeList = this.cacheDicionary.Where(t => t.Value.Value.AddTime.AddSeconds(40) < DateTime.Now).OrderBy(t => t.Value.Value.Priority).ThenBy(t => t.Value.Value.LastUseTime);
+                    removeList = this.cacheDictionary.Where(t => t.Value.Value.AddTime.AddSeconds(40) < DateTime.Now).OrderBy(t => t.Value.Value.Priority).ThenBy(t => t.Value.Value.LastUseTime);
                     foreach (var item in removeList)
                     {
                         removeSize += this.GetCacheSize(item.Value.Value);
@@ -303,13 +303,13 @@ namespace DalvaRix.Caching
                 }
             }
 
-            var cacheSize = this.cacheDicionary.Count;
+            var cacheSize = this.cacheDictionary.Count;
             var needRemoveSize = cacheSize - maxSize;
 
             if (needRemoveSize > 0)
             {
                 long removeSize = 0;
-                var removeList = this.cacheDicionary.Where(t => t.Value.Value.LastUseTime.AddMinutes(10) < DateTime.Now).OrderBy(t => t.Value.Value.Priority);
+                var removeList = this.cacheDictionary.Where(t => t.Value.Value.LastUseTime.AddMinutes(10) < DateTime.Now).OrderBy(t => t.Value.Value.Priority);
 
                 foreach (var item in removeList)
                 {
@@ -323,7 +323,7 @@ namespace DalvaRix.Caching
 
                 if (removeSize < needRemoveSize)
                 {
-                    removeList = this.cacheDicionary.Where(t => t.Value.Value.AddTime.AddSeconds(40) < DateTime.Now).OrderBy(t => t.Value.Value.Priority).ThenBy(t => t.Value.Value.LastUseTime);
+                    removeList = this.cacheDictionary.Where(t => t.Value.Value.AddTime.AddSeconds(40) < DateTime.Now).OrderBy(t => t.Value.Value.Priority).ThenBy(t => t.Value.Value.LastUseTime);
                     foreach (var item in removeList)
                     {
                         removeSize++;
