@@ -22,18 +22,18 @@ namespace DalvaRix.Json
         /// <param name="ser">序列化器</param>
         public override void WriteJson(JsonWriter writer, object dataRow, JsonSerializer ser)
         {
-            // A value that is not a DataRow becomes null, and THIS.Table then throws
+            // A value that is not a DataRow becomes null, and row.Table then throws
             // NullReferenceException.
-            DataRow THIS = dataRow as DataRow;
+            DataRow row = dataRow as DataRow;
             writer.WriteStartObject();
             // Columns come from the row's owning table, so every row of a table gets the same
             // property names in the same order.
-            foreach (DataColumn c in THIS.Table.Columns)
+            foreach (DataColumn c in row.Table.Columns)
             {
                 writer.WritePropertyName(c.ColumnName);
                 // Passing the cell through ser, rather than writing it directly, lets nested
                 // values such as dates or objects follow the serializer's own rules.
-                ser.Serialize(writer, THIS[c]);
+                ser.Serialize(writer, row[c]);
             }
             writer.WriteEndObject();
         }
