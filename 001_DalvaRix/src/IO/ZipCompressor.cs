@@ -1,8 +1,8 @@
 /*
  * Packs a single file or a whole folder tree into a zip archive with SharpZipLib, and extracts an
  * archive into a folder. ZipFile writes one entry named after the source file. ZipDirectory opens
- * the output stream, fixes the level and an optional password, then hands the stream to ZipSetp.
- * ZipSetp recurses, writing a directory entry for each folder followed by its files and
+ * the output stream, fixes the level and an optional password, then hands the stream to ZipFolder.
+ * ZipFolder recurses, writing a directory entry for each folder followed by its files and
  * subfolders. UnZip reads entries in order, rebuilds each entry's folder under the target folder,
  * skips entries whose full path falls outside it, and copies data in 2048-byte chunks. Each public
  * method opens the archive FileStream itself and disposes it in finally.
@@ -128,7 +128,7 @@ namespace DalvaRix.IO
                     }
                     // An empty parent name makes the source folder itself the top-level entry, so
                     // folder "C:\\docs" gives entries that start with "docs/".
-                    ZipSetp(sourceFolderPath, ZipStream, "");
+                    ZipFolder(sourceFolderPath, ZipStream, "");
                 }
             }
             finally
@@ -253,7 +253,7 @@ namespace DalvaRix.IO
         /// <summary>
         /// 递归压缩文件夹方法
         /// </summary>
-        private static void ZipSetp(string folderFullPath, ZipOutputStream zipStream, string parentFolderName)
+        private static void ZipFolder(string folderFullPath, ZipOutputStream zipStream, string parentFolderName)
         {
             // The folder name is the text after the last directory separator, so folderFullPath
             // must not end in a separator, or the name would be empty.
@@ -272,7 +272,7 @@ namespace DalvaRix.IO
                 {
                     // Each level passes parent plus its own name and "/", so the path builds up:
                     // "C:\\docs\\sub\\f.txt" becomes entry "docs/sub/f.txt".
-                    ZipSetp(file, zipStream, parentFolderName + folderName + "/");
+                    ZipFolder(file, zipStream, parentFolderName + folderName + "/");
                 }
                 else
                 {
