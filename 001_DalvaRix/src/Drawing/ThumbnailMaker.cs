@@ -23,7 +23,7 @@ namespace DalvaRix.Drawing
         public static void Make(String originalImagePath, String thumbnailPath, int width, int height, ThumbnailMode mode, SmoothingMode smoothingMode, InterpolationMode interpolationMode)
         {
             Image originalImage = null;
-            Image towImage = null;
+            Image thumbnailImage = null;
             Graphics g = null;
             try
             {
@@ -74,10 +74,10 @@ namespace DalvaRix.Drawing
                
 
                 //新建一个画板
-                towImage = new Bitmap(newWidth, newHeight);
+                thumbnailImage = new Bitmap(newWidth, newHeight);
 
                 //新建一个画布
-                g = System.Drawing.Graphics.FromImage(towImage);
+                g = System.Drawing.Graphics.FromImage(thumbnailImage);
                 g.InterpolationMode = interpolationMode;
                 g.SmoothingMode = smoothingMode;
                 g.Clear(Color.Transparent);               
@@ -88,7 +88,7 @@ namespace DalvaRix.Drawing
                 
                 ImageFormat imgformat = ImageFormatUtility.GetImageFormat(fileextname);
 
-                towImage.Save(thumbnailPath, imgformat);
+                thumbnailImage.Save(thumbnailPath, imgformat);
             }
             finally
             {
@@ -100,9 +100,9 @@ namespace DalvaRix.Drawing
                 {
                     g.Dispose();
                 }
-                if (towImage != null)
+                if (thumbnailImage != null)
                 {
-                    towImage.Dispose();
+                    thumbnailImage.Dispose();
                 }
             }
         }
