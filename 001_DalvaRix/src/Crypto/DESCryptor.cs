@@ -83,8 +83,7 @@ namespace DalvaRix.Crypto
                 byte[] bytesIn = new byte[data.Length / 2];
                 for (int x = 0; x < data.Length / 2; x++)
                 {
-                    int i = (Convert.ToInt32(data.Substring(x * 2, 2), 16));
-                    bytesIn[x] = (byte)i;
+                    bytesIn[x] = (byte)Convert.ToInt32(data.Substring(x * 2, 2), 16);
                 }
 
 
