@@ -9,9 +9,9 @@ namespace DalvaRix.Database
     public class SqlInjectDetection
     {
         //关键字
-        private const string KEYWORD = ("select|insert|delete|from|declare|count\\(|drop table|update|truncate|asc\\(|mid\\(|char\\(|xp_cmdshell|exec master|netlocalgroup administrators|:|net user|string.Empty|or|and");
+        private const string KEYWORD = "select|insert|delete|from|declare|count\\(|drop table|update|truncate|asc\\(|mid\\(|char\\(|xp_cmdshell|exec master|netlocalgroup administrators|:|net user|string.Empty|or|and";
         //字符
-        private const string REGEX = ("-|;|,|/|(|)|[|]|}|{|%|@|*|!|'");
+        private const string CHARACTERS = "-|;|,|/|(|)|[|]|}|{|%|@|*|!|'";
 
      
         /// <summary>
@@ -20,20 +20,19 @@ namespace DalvaRix.Database
         /// <param name="str">需要处理的字符串</param>
         public static bool Check(string str)
         {
-            string inStr = str;
             String[] inStrArray = KEYWORD.Split('|');
-            String[] charArray = REGEX.Split('|');
+            String[] charArray = CHARACTERS.Split('|');
 
             foreach (string s in inStrArray)
             {
-                if (inStr.IndexOf(" " + s, StringComparison.OrdinalIgnoreCase) >= 0 || inStr.IndexOf(s + " ", StringComparison.OrdinalIgnoreCase) >= 0)
+                if (str.IndexOf(" " + s, StringComparison.OrdinalIgnoreCase) >= 0 || str.IndexOf(s + " ", StringComparison.OrdinalIgnoreCase) >= 0)
                 {
                     return true;
                 }
             }
             foreach (string s in charArray)
             {
-                if (inStr.Contains(s))
+                if (str.Contains(s))
                 {
                     return true;
                 }
