@@ -41,8 +41,8 @@ namespace DalvaRix.Data
                         object[] objs = field.GetCustomAttributes(DescriptionAttributeType, true);
                         if (objs.Length > 0)
                         {
-                            DescriptionAttribute aa = (DescriptionAttribute)objs[0];
-                            row["Text"] = aa.Description;
+                            DescriptionAttribute description = (DescriptionAttribute)objs[0];
+                            row["Text"] = description.Description;
                         }
                         else
                         {
