@@ -89,18 +89,18 @@ namespace DalvaRix.Xml
             string result = string.Empty;
             if (!string.IsNullOrEmpty(keyAttrName))
             {
-                XElement xx = doc.Descendants(nodeName).Where(xml => (string)xml.Attribute(keyAttrName) == keyAttrValue).FirstOrDefault();
-                if (xx != null)
+                XElement element = doc.Descendants(nodeName).Where(xml => (string)xml.Attribute(keyAttrName) == keyAttrValue).FirstOrDefault();
+                if (element != null)
                 {
-                    result = (string)xx.Attribute(targetAttrValue) ?? string.Empty;
+                    result = (string)element.Attribute(targetAttrValue) ?? string.Empty;
                 }
             }
             else
             {
-                XElement xx = doc.Descendants(nodeName).Select(xml => xml).FirstOrDefault();
-                if (xx != null)
+                XElement element = doc.Descendants(nodeName).Select(xml => xml).FirstOrDefault();
+                if (element != null)
                 {
-                    result = (string)xx.Attribute(targetAttrValue) ?? string.Empty;
+                    result = (string)element.Attribute(targetAttrValue) ?? string.Empty;
                 }
             }
             return result;
@@ -120,18 +120,18 @@ namespace DalvaRix.Xml
             string result = string.Empty;
             if (!string.IsNullOrEmpty(keyAttrName))
             {
-                XElement xx = doc.Descendants(parentNodeName).Descendants(nodeName).Where(xml => (string)xml.Attribute(keyAttrName) == keyAttrValue).FirstOrDefault();
-                if (xx != null)
+                XElement element = doc.Descendants(parentNodeName).Descendants(nodeName).Where(xml => (string)xml.Attribute(keyAttrName) == keyAttrValue).FirstOrDefault();
+                if (element != null)
                 {
-                    result = (string)xx.Attribute(targetAttrValue) ?? string.Empty;
+                    result = (string)element.Attribute(targetAttrValue) ?? string.Empty;
                 }
             }
             else
             {
-                XElement xx = doc.Descendants(parentNodeName).Descendants(nodeName).Select(xml => xml).FirstOrDefault();
-                if (xx != null)
+                XElement element = doc.Descendants(parentNodeName).Descendants(nodeName).Select(xml => xml).FirstOrDefault();
+                if (element != null)
                 {
-                    result = (string)xx.Attribute(targetAttrValue) ?? string.Empty;
+                    result = (string)element.Attribute(targetAttrValue) ?? string.Empty;
                 }
             }
             return result;
@@ -149,18 +149,18 @@ namespace DalvaRix.Xml
             string result = string.Empty;
             if (!string.IsNullOrEmpty(attrName))
             {
-                XElement xx = doc.Descendants(nodeName).Where(xml => (string)xml.Attribute(attrName) == attrValue).FirstOrDefault();
-                if (xx != null)
+                XElement element = doc.Descendants(nodeName).Where(xml => (string)xml.Attribute(attrName) == attrValue).FirstOrDefault();
+                if (element != null)
                 {
-                    result = xx.Value;
+                    result = element.Value;
                 }
             }
             else
             {
-                XElement xx = doc.Descendants(nodeName).Select(xml => xml).FirstOrDefault();
-                if (xx != null)
+                XElement element = doc.Descendants(nodeName).Select(xml => xml).FirstOrDefault();
+                if (element != null)
                 {
-                    result = xx.Value;
+                    result = element.Value;
                 }
             }
             return result;
@@ -179,18 +179,18 @@ namespace DalvaRix.Xml
             string result = string.Empty;
             if (!string.IsNullOrEmpty(attrName))
             {
-                XElement xx = doc.Descendants(parentNodeName).Descendants(nodeName).Where(xml => (string)xml.Attribute(attrName) == attrValue).FirstOrDefault();
-                if (xx != null)
+                XElement element = doc.Descendants(parentNodeName).Descendants(nodeName).Where(xml => (string)xml.Attribute(attrName) == attrValue).FirstOrDefault();
+                if (element != null)
                 {
-                    result = xx.Value;
+                    result = element.Value;
                 }
             }
             else
             {
-                XElement xx = doc.Descendants(parentNodeName).Descendants(nodeName).Select(xml => xml).FirstOrDefault();
-                if (xx != null)
+                XElement element = doc.Descendants(parentNodeName).Descendants(nodeName).Select(xml => xml).FirstOrDefault();
+                if (element != null)
                 {
-                    result = xx.Value;
+                    result = element.Value;
                 }
             }
             return result;
