@@ -24,15 +24,15 @@ namespace DalvaRix.Web.Controls
             return flag;
         }
 
-        public static bool CheckContainJsFile(string cssUrl, Page page)
+        public static bool CheckContainJsFile(string jsUrl, Page page)
         {
             bool flag = false;
             for (int i = 0; i <= page.Header.Controls.Count - 1; i++)
             {
                 if (page.Header.Controls[i].GetType() == typeof(System.Web.UI.LiteralControl))
                 {
-                    System.Web.UI.LiteralControl link = (System.Web.UI.LiteralControl)(page.Header.Controls[i]);
-                    if (link.Text.IndexOf(cssUrl) != -1)
+                    System.Web.UI.LiteralControl literal = (System.Web.UI.LiteralControl)(page.Header.Controls[i]);
+                    if (literal.Text.IndexOf(jsUrl) != -1)
                     {
                         flag = true;
                         break;
