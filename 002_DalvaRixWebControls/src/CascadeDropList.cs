@@ -218,7 +218,7 @@ namespace DalvaRix.Web.Controls
         {
             get
             {
-                return (ViewState[this.ID + "UseCookie"] == null || bool.Parse(ViewState[this.ID + "UseCookie"].ToString())) ? true : false;
+                return ViewState[this.ID + "UseCookie"] == null || bool.Parse(ViewState[this.ID + "UseCookie"].ToString());
             }
             set
             {
@@ -294,22 +294,21 @@ namespace DalvaRix.Web.Controls
             string newT = string.Empty;
             string newS = string.Empty;
 
-            string  SelectItems = this.SelectItems;
-            string[] selectItems = SelectItems.Split(',');
-            string tempS = string.Empty;
-            System.Text.StringBuilder tt = new System.Text.StringBuilder();
+            string[] selectItems = this.SelectItems.Split(',');
+            string postedValue = string.Empty;
+            System.Text.StringBuilder selectedValues = new System.Text.StringBuilder();
             if (selectItems.Length > 0)
             {
                 for (int i = 0; i <= selectItems.Length - 1; i++)
                 {
-                    tempS = postCollection[this.ClientID + "_" + selectItems[i]];
-                    if (!string.IsNullOrEmpty(tempS))
+                    postedValue = postCollection[this.ClientID + "_" + selectItems[i]];
+                    if (!string.IsNullOrEmpty(postedValue))
                     {
-                        tt.Append(tempS).Append(",");
+                        selectedValues.Append(postedValue).Append(",");
                     }
                 }
             }
-            newS = tt.ToString();
+            newS = selectedValues.ToString();
 
             EnsureChildControls();
             newT = postCollection[_SText.UniqueID];
@@ -359,8 +358,7 @@ namespace DalvaRix.Web.Controls
         private void RenderControls(HtmlTextWriter output)
         {
 
-            string SelectItems = this.SelectItems;
-            string[] selectItems = SelectItems.Split(',');
+            string[] selectItems = this.SelectItems.Split(',');
             string selectItemsString = string.Empty;
 
             string[] selectedItem = Text.Split(',');
@@ -425,8 +423,7 @@ namespace DalvaRix.Web.Controls
 
             output.WriteLine("function " + funcName + "(){");
 
-            string SelectItems = this.SelectItems;
-            string[] selectItems = SelectItems.Split(',');
+            string[] selectItems = this.SelectItems.Split(',');
             System.Text.StringBuilder sb = new System.Text.StringBuilder();
             if (selectItems.Length > 0)
             {
