@@ -99,7 +99,7 @@ namespace DalvaRix.Web.Controls
         {
             get
             {
-                return (ViewState[this.ID + "UseCookie"] == null || bool.Parse(ViewState[this.ID + "UseCookie"].ToString())) ? true : false;
+                return ViewState[this.ID + "UseCookie"] == null || bool.Parse(ViewState[this.ID + "UseCookie"].ToString());
             }
             set
             {
