@@ -97,10 +97,9 @@ namespace DalvaRix.Web.Controls {
             }
             set {
                 this.ClearSelection();
-                ListItemCollection selectItems = value;
                 for (int i = 0; i <= this.Items.Count - 1; i++) {
-                    for (int j = 0; j <= selectItems.Count - 1; j++) {
-                        if (this.Items[i].Equals(selectItems[j])) {
+                    for (int j = 0; j <= value.Count - 1; j++) {
+                        if (this.Items[i].Equals(value[j])) {
                             this.Items[i].Selected = true;
                         }
                     }
