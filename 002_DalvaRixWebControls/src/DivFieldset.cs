@@ -166,21 +166,21 @@ namespace DalvaRix.Web.Controls
 
             this.ControlStyle.AddAttributesToRender(output, panel);
 
-            string mystr = "border:";
-            mystr += string.Format("#{0:X2}{1:X2}{2:X2}", FieldsetBorderColor.R, FieldsetBorderColor.G, FieldsetBorderColor.B).ToString();
-            mystr += " 1px solid;";
+            string contentStyle = "border:";
+            contentStyle += string.Format("#{0:X2}{1:X2}{2:X2}", FieldsetBorderColor.R, FieldsetBorderColor.G, FieldsetBorderColor.B);
+            contentStyle += " 1px solid;";
 
             if (!FieldsetWidth.IsEmpty)
             {
-                mystr = "width:" + FieldsetWidth + ";" + mystr;
+                contentStyle = "width:" + FieldsetWidth + ";" + contentStyle;
             }
             if (!FieldsetHeight.IsEmpty)
             {
-                mystr = "height:" + FieldsetHeight + ";" + mystr;
+                contentStyle = "height:" + FieldsetHeight + ";" + contentStyle;
             }
 
             panel.Controls.Add(new LiteralControl("<div id=\"" + this.ClientID + "_title\" style=\"position:relative;display:inline;left:10px;top:8px;white-space:nowrap;text-align:center;background-color:#ffffff;font-weight:bold\">" + FieldsetTitle + "</div>"));
-            panel.Controls.Add(new LiteralControl("<div id=\"" + this.ClientID + "_content\" style=\"" + mystr + "\">"));
+            panel.Controls.Add(new LiteralControl("<div id=\"" + this.ClientID + "_content\" style=\"" + contentStyle + "\">"));
             panel.Controls.Add(new LiteralControl("<div style=\"margin:15px 5px 8px 10px;overflow:auto\">"));
             if (!string.IsNullOrEmpty(FieldsetContent))
             {
@@ -190,9 +190,9 @@ namespace DalvaRix.Web.Controls
             {
                 if (this.Controls.Count > 0)
                 {
-                    foreach (Control ctrs in new System.Collections.ArrayList(this.Controls))
+                    foreach (Control control in new System.Collections.ArrayList(this.Controls))
                     {
-                        panel.Controls.Add(ctrs);
+                        panel.Controls.Add(control);
                     }
                 }
             } 
