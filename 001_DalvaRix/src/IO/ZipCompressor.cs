@@ -34,24 +34,24 @@ namespace DalvaRix.IO
             {
                 throw new FileNotFoundException("Can not find the specified file to be compressed:" + sourceFilePath + ".");
             }
-            FileStream ZipFile = null;
+            FileStream zipFile = null;
             try
             {
                 // File.Create replaces any existing file at zipFilePath.
-                ZipFile = File.Create(zipFilePath);
-                using (ZipOutputStream ZipStream = new ZipOutputStream(ZipFile))
+                zipFile = File.Create(zipFilePath);
+                using (ZipOutputStream zipStream = new ZipOutputStream(zipFile))
                 {
                     // Only the part after the last directory separator becomes the entry name, so
                     // the entry has no folder part: "C:\\data\\a.txt" (or "/data/a.txt") gives
                     // "a.txt". With no separator, LastIndexOf gives -1, the start index is 0 and the
                     // whole path is used.
                     string fileName = sourceFilePath.Substring(sourceFilePath.LastIndexOf(Path.DirectorySeparatorChar) + 1);
-                    ZipEntry ZipEntry = new ZipEntry(fileName);
-                    ZipStream.PutNextEntry(ZipEntry);
+                    ZipEntry zipEntry = new ZipEntry(fileName);
+                    zipStream.PutNextEntry(zipEntry);
                     // zipLevel runs from 0 (no compression) to 9 (highest), as the parameter
                     // comment says.
-                    ZipStream.SetLevel(zipLevel);
-                    using (FileStream FileStream = new FileStream(sourceFilePath, FileMode.Open, FileAccess.Read))
+                    zipStream.SetLevel(zipLevel);
+                    using (FileStream fileStream = new FileStream(sourceFilePath, FileMode.Open, FileAccess.Read))
                     {
                         // With bufferSize 0 the buffer is as large as the whole source file, so
                         // memory use grows with the file; any other value streams the file in
@@ -59,9 +59,9 @@ namespace DalvaRix.IO
                         if (bufferSize == 0)
                         {
                            
-                            byte[] buffer = new byte[FileStream.Length];
-                            FileStream.Read(buffer, 0, buffer.Length);
-                            ZipStream.Write(buffer, 0, buffer.Length);
+                            byte[] buffer = new byte[fileStream.Length];
+                            fileStream.Read(buffer, 0, buffer.Length);
+                            zipStream.Write(buffer, 0, buffer.Length);
                         }
                         else
                         {
@@ -71,8 +71,8 @@ namespace DalvaRix.IO
                             {
                                 // The loop ends when Read returns 0, and that last pass writes
                                 // zero bytes.
-                                size = FileStream.Read(buffer, 0, buffer.Length);
-                                ZipStream.Write(buffer, 0, size);
+                                size = fileStream.Read(buffer, 0, buffer.Length);
+                                zipStream.Write(buffer, 0, size);
                             }
                             while (size > 0);
                         }
@@ -84,9 +84,9 @@ namespace DalvaRix.IO
             {
                 // The finally releases the archive file even when an exception is thrown before or
                 // inside the using block.
-                if (ZipFile != null)
+                if (zipFile != null)
                 {
-                    ZipFile.Dispose();
+                    zipFile.Dispose();
                 }
             }
         }
@@ -113,28 +113,28 @@ namespace DalvaRix.IO
             {
                 throw new DirectoryNotFoundException("Can not find the specified Directory to be compressed:" + sourceFolderPath + ".");
             }
-            FileStream ZipFile = null;
+            FileStream zipFile = null;
             try
             {
-                ZipFile = File.Create(zipFilePath);
-                using (ZipOutputStream ZipStream = new ZipOutputStream(ZipFile))
+                zipFile = File.Create(zipFilePath);
+                using (ZipOutputStream zipStream = new ZipOutputStream(zipFile))
                 {
                     // The level is fixed at 6 for folders, and no parameter changes it.
-                    ZipStream.SetLevel(6); //指定压缩级别
+                    zipStream.SetLevel(6); //指定压缩级别
                     // A null or empty password leaves the archive unencrypted.
                     if (!string.IsNullOrEmpty(password))
                     {
-                        ZipStream.Password = password;  //设置密码
+                        zipStream.Password = password;  //设置密码
                     }
                     // An empty parent name makes the source folder itself the top-level entry, so
                     // folder "C:\\docs" gives entries that start with "docs/".
-                    ZipFolder(sourceFolderPath, ZipStream, "");
+                    ZipFolder(sourceFolderPath, zipStream, "");
                 }
             }
             finally
             {
-                if (ZipFile != null)
-                    ZipFile.Dispose();
+                if (zipFile != null)
+                    zipFile.Dispose();
             }
         }
         /// <summary>
@@ -163,16 +163,16 @@ namespace DalvaRix.IO
                 toFolderPath += Path.DirectorySeparatorChar;
             }
             string baseFolder = Path.GetFullPath(toFolderPath);
-            FileStream ZipFile = null;
+            FileStream zipFile = null;
             try
             {
-                ZipFile = File.OpenRead(zipFilePath);
-                using (ZipInputStream ZipStream = new ZipInputStream(ZipFile))
+                zipFile = File.OpenRead(zipFilePath);
+                using (ZipInputStream zipStream = new ZipInputStream(zipFile))
                 {
                     // The same password applies to every entry in the archive.
-                    ZipStream.Password = password; //设置密码
+                    zipStream.Password = password; //设置密码
                     ZipEntry _entry;
-                    while ((_entry = ZipStream.GetNextEntry()) != null)
+                    while ((_entry = zipStream.GetNextEntry()) != null)
                     {
                         string rootDir = string.Empty;
                         string fullFileName = string.Empty;
@@ -204,7 +204,7 @@ namespace DalvaRix.IO
                             if ((File.Exists(toFolderPath + rootDir + fileName) && overWrite != false) || !File.Exists(toFolderPath + rootDir + fileName))
                             {
                                 //如果文件已存在且允许覆写或文件不存在时，进行文件创建
-                                using (FileStream OutputStream = File.Create(toFolderPath + rootDir + fileName))
+                                using (FileStream outputStream = File.Create(toFolderPath + rootDir + fileName))
                                 {
                                     int size = 2048;
                                     byte[] data = new byte[2048];
@@ -213,10 +213,10 @@ namespace DalvaRix.IO
                                         // Read returns 0 at the end of the current entry. That
                                         // ends this loop only, and the outer loop moves on to the
                                         // next entry.
-                                        size = ZipStream.Read(data, 0, data.Length);
+                                        size = zipStream.Read(data, 0, data.Length);
                                         if (size > 0)
                                         {
-                                            OutputStream.Write(data, 0, size);
+                                            outputStream.Write(data, 0, size);
                                         }
                                         else
                                         {
@@ -237,8 +237,8 @@ namespace DalvaRix.IO
             }
             finally
             {
-                if (ZipFile != null)
-                    ZipFile.Dispose();
+                if (zipFile != null)
+                    zipFile.Dispose();
             }
         }
         /// <summary>
@@ -260,8 +260,8 @@ namespace DalvaRix.IO
             string folderName = folderFullPath.Substring(folderFullPath.LastIndexOf(Path.DirectorySeparatorChar) + 1);
             // The trailing "/" makes this a directory entry. Names are joined with "/", the zip
             // format's separator on every platform, so a nested folder gets a name such as "docs/sub/".
-            ZipEntry ZipEntry = new ZipEntry(parentFolderName + folderName + "/");
-            zipStream.PutNextEntry(ZipEntry);
+            ZipEntry zipEntry = new ZipEntry(parentFolderName + folderName + "/");
+            zipStream.PutNextEntry(zipEntry);
             zipStream.Flush();
             // GetFileSystemEntries returns files and subfolders together, and Directory.Exists
             // tells them apart.
@@ -276,30 +276,30 @@ namespace DalvaRix.IO
                 }
                 else
                 {
-                    using (FileStream FileStream = File.OpenRead(file))
+                    using (FileStream fileStream = File.OpenRead(file))
                     {
-                        ZipEntry = new ZipEntry(parentFolderName + folderName + "/" + Path.GetFileName(file));
+                        zipEntry = new ZipEntry(parentFolderName + folderName + "/" + Path.GetFileName(file));
                         // The entry time is the moment of zipping, not the file's own modification
                         // time.
-                        ZipEntry.DateTime = DateTime.Now;
+                        zipEntry.DateTime = DateTime.Now;
                         // Size is set from the open stream before PutNextEntry, so the entry
                         // header carries the length.
-                        ZipEntry.Size = FileStream.Length;
-                        zipStream.PutNextEntry(ZipEntry);
+                        zipEntry.Size = fileStream.Length;
+                        zipStream.PutNextEntry(zipEntry);
                         byte[] buffer = new byte[4096];
                         int size = 0;
                         do
                         {
-                            size = FileStream.Read(buffer, 0, buffer.Length);
+                            size = fileStream.Read(buffer, 0, buffer.Length);
                             zipStream.Write(buffer, 0, size);
                         }
                         while (size > 0);
                     }
                 }
             }
-            if (ZipEntry != null)
+            if (zipEntry != null)
             {
-                ZipEntry = null;
+                zipEntry = null;
             }
 
         }
