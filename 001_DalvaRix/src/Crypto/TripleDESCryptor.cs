@@ -119,9 +119,7 @@ namespace DalvaRix.Crypto
                 tcsp.Key = MakeMD5(key);
                 tcsp.Mode = CipherMode.ECB;
 
-                ICryptoTransform ict = tcsp.CreateEncryptor();
-                byte[] result = ict.TransformFinalBlock(data, 0, data.Length);
-                return result;
+                return tcsp.CreateEncryptor().TransformFinalBlock(data, 0, data.Length);
             }
         }
 
@@ -134,8 +132,7 @@ namespace DalvaRix.Crypto
         {
             using (var m5 = new MD5CryptoServiceProvider())
             {
-                byte[] result = m5.ComputeHash(data);
-                return result;
+                return m5.ComputeHash(data);
             }
         }
 

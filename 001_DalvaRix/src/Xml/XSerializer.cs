@@ -30,8 +30,7 @@ namespace DalvaRix.Xml
                 //实现序列化
                 xmlSerializer.Serialize(xmlTextWriter, obj);
                 //获取实现对象数据的XML实例
-                String xml = Encoding.Default.GetString(ms.ToArray());
-                return xml;
+                return Encoding.Default.GetString(ms.ToArray());
             }
             finally
             {
