@@ -55,7 +55,7 @@ namespace DalvaRix.Drawing
                         break;
                     case ThumbnailMode.SpecifiedWidthAndHeight:
                     case ThumbnailMode.Intercept://指定高宽裁减（不变形）               
-                        if ((double)originalImage.Width / (double)originalImage.Height > (double)newWidth / (double)newHeight)
+                        if ((double)originalImage.Width / originalImage.Height > (double)newWidth / newHeight)
                         {
                             oh = originalImage.Height;
                             ow = originalImage.Height * newWidth / newHeight;
